@@ -1,0 +1,5 @@
+namespace EldeTo.Login
+{
+    // Delegates -----------------------------------------------
+    public delegate void ProfileUpdated();
+}

@@ -1,0 +1,9 @@
+namespace EldeTo
+{
+    public class LoginResult
+    {
+        public IUserProfile Profile;
+
+        public bool NewUser;
+    }
+}
