@@ -48,7 +48,7 @@ public class LevelReporter : GameStatisticsReporter
 					GamerService.ReportProgress("time5", time);
 					GamerService.ReportProgress("time10", time);
 					GamerService.ReportProgress("time25", time);
-					GamerService.ReportProgress("time25", time);
+					GamerService.ReportProgress("time50", time);
 					GamerService.ReportProgress("time100", time);
 					break;
 			}

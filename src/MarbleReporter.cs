@@ -90,7 +90,7 @@ public class MarbleReporter : CyveTix.Game.Data.GameStatisticsReporter
                         GamerService.ReportProgress("time5", time, null);
                         GamerService.ReportProgress("time10", time, null);
                         GamerService.ReportProgress("time25", time, null);
-                        GamerService.ReportProgress("time25", time, null);
+                        GamerService.ReportProgress("time50", time, null);
                         GamerService.ReportProgress("time100", time, null);
                     }
                     break;

@@ -210,7 +210,7 @@ public class OldStatistics
 									values = mode.GetStatisticsValueData("Mode_MoneyUsed");
 									if (values != null)
 									{
-										values.Values[0] = data.moneyEarned;
+										values.Values[0] = data.moneySpend;
 										Debug.Log("Money used: " + values);
 									}
 

@@ -381,7 +381,7 @@ public class SelectGamePanel : MonoBehaviour
                 if (value != null)
                 {
                     data.Add(stat.Name);
-                    data.Add(value.ToValue(stat.StatValue));
+                    data.Add(value.ToValue((int)stat.StatValue));
                 }
             }
 
@@ -428,7 +428,7 @@ public class SelectGamePanel : MonoBehaviour
                 if (value != null)
                 {
                     data.Add(stat.Name);
-                    data.Add(value.ToValue(stat.StatValue));
+                    data.Add(value.ToValue((int)stat.StatValue));
                 }
             }
 
@@ -454,7 +454,7 @@ public class SelectGamePanel : MonoBehaviour
                 if (value != null)
                 {
                     data.Add(stat.Name);
-                    data.Add(value.ToValue(stat.StatValue));
+                    data.Add(value.ToValue((int)stat.StatValue));
                 }
             }
 

@@ -176,13 +176,13 @@ public class SolitaireReporter : GameStatisticsReporter
 
             case "System_TotalTime":
                 {
-                    // Total time goes to every time tier as one float value; time25 is sent twice.
+                    // Total time goes to every time tier as one float value.
                     float value = (float)data.GetDoubleValue();
                     GamerService.ReportProgress("time1", value);
                     GamerService.ReportProgress("time5", value);
                     GamerService.ReportProgress("time10", value);
                     GamerService.ReportProgress("time25", value);
-                    GamerService.ReportProgress("time25", value);
+                    GamerService.ReportProgress("time50", value);
                     GamerService.ReportProgress("time100", value);
                     break;
                 }

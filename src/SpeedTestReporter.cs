@@ -73,7 +73,7 @@ public class SpeedTestReporter : GameStatisticsReporter
                     GamerService.ReportProgress("time5", val, null);
                     GamerService.ReportProgress("time10", val, null);
                     GamerService.ReportProgress("time25", val, null);
-                    GamerService.ReportProgress("time25", val, null);
+                    GamerService.ReportProgress("time50", val, null);
                     GamerService.ReportProgress("time100", val, null);
                 }
                 break;

@@ -153,7 +153,7 @@ public class SudokuReporter : GameStatisticsReporter
                     GamerService.ReportProgress("time5", time);
                     GamerService.ReportProgress("time10", time);
                     GamerService.ReportProgress("time25", time);
-                    GamerService.ReportProgress("time25", time);
+                    GamerService.ReportProgress("time50", time);
                     GamerService.ReportProgress("time100", time);
                     break;
             }

@@ -77,7 +77,7 @@ public class WarReporter : GameStatisticsReporter
                         EldeTo.Gamer.GamerService.ReportProgress("time5", time);
                         EldeTo.Gamer.GamerService.ReportProgress("time10", time);
                         EldeTo.Gamer.GamerService.ReportProgress("time25", time);
-                        EldeTo.Gamer.GamerService.ReportProgress("time25", time);
+                        EldeTo.Gamer.GamerService.ReportProgress("time50", time);
                         EldeTo.Gamer.GamerService.ReportProgress("time100", time);
                     }
                     break;

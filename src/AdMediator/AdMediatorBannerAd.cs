@@ -5,12 +5,6 @@ using Network;
 
 namespace AdMediator
 {
-	public delegate void OnAdClicked(object sender, string adId);
-	public delegate void OnAdClosed(object sender, string adId);
-	public delegate void OnAdFailedToLoad(object sender, string adId, string error);
-	public delegate void OnAdLoaded(object sender, string adId);
-	public delegate void OnAdOpening(object sender, string adId);
-
 	public class AdMediatorBannerAd : MonoBehaviour
 	{
 		private static AdMediatorBannerAd Instance;

@@ -8,7 +8,6 @@ using Random = UnityEngine.Random;
 
 namespace AdMediator
 {
-	public delegate void OnAdRewarded(object sender, string adId, MediatorReward reward);
 	/// <summary>
 	/// Like the interstitial, but the view reports a reward and the click clears the ad data.
 	/// </summary>

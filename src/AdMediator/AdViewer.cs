@@ -30,6 +30,24 @@ namespace AdMediator
 			}
 		}
 		
+		// Shows the content of every Show state.
+		void ShowAd()
+		{
+			foreach(AdState state in States)
+			{
+				if(state.job == Job.Show) Mediator.Show(state.ContentName);
+			}
+		}
+
+		// Hides the content of every Hide state.
+		void HideAd()
+		{
+			foreach(AdState state in States)
+			{
+				if(state.job == Job.Hide) Mediator.Hide(state.ContentName);
+			}
+		}
+
 		[System.Serializable]
 		public class AdState
 		{

@@ -8,12 +8,6 @@ using UnityEngine.SceneManagement;
 namespace AdMediator
 {
     /// <summary>
-    /// Signature of the handlers that CallOnAdRewarded passes the ad id, view id and reward to.
-    /// </summary>
-    public delegate void _OnAdRewarded(string adId, string viewId, MediatorReward reward);
-    public delegate void _OnAdClosed(string adId, string viewId);
-
-    /// <summary>
     /// Singleton that keeps one ContentState per enabled ad id and sends each load or show to the
     /// first network, in Priority order, that supports the ad type. When a network reports failure,
     /// the next one in that order is tried.

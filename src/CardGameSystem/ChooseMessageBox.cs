@@ -16,7 +16,7 @@ namespace CardGameSystem
         private string message;
         private string[] buttons;
 
-        public static ChooseMessageBox Show(string title, string message, string[] buttons, UnityAction<int> callback)
+        public static ChooseMessageBox Show(string title, string message, string[] buttons, UnityAction<int> callback = null)
         {
             var dialog = UIElementList.CreateElement<ChooseMessageBox>();
             if (dialog != null)

@@ -129,7 +129,7 @@ namespace CardGameSystem
 		// Home button click action.
 		public void HomeButton()
 		{
-			SoundPlayer.PlaySound(ButtonClick, 1.0f);
+			SoundPlayer.PlaySound(GameSound.ButtonClick, 1.0f);
 
 			if (GameState == GameState.Play)
 			{

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TaskManager;
 using UnityEngine;
 
 namespace CardGameSystem
@@ -104,7 +103,7 @@ namespace CardGameSystem
             IncTask();
             var task = new CardTaskDeal(DealTaskCardWaitTime, DealTaskCardInterval, DealTaskTime, dtask => { DelTask(); });
             task.AddUndo(false);
-            TaskManager.TaskManager.Instance.AddTask(task);
+            TaskManager.Instance.AddTask(task);
             if (DealTasks.Count > 1)
             {
                 // Read before the increment so the first click after Awake or Reset uses task 0.

@@ -119,7 +119,7 @@ namespace CardGameSystem
             }
             else
             {
-                CyveTix.Game.UI.ChooseBox.Show(I2.Loc.ScriptLocalization.TRIAL_ENDED, new[] { I2.Loc.ScriptLocalization.OK}
+                ChooseBox.Show(I2.Loc.ScriptLocalization.TRIAL_ENDED, new[] { I2.Loc.ScriptLocalization.OK}
                    , (result) => CyveTix.Game.UI.UIScene.LoadScene(this.homeScene));
             }
         }
@@ -135,7 +135,7 @@ namespace CardGameSystem
 
             if (GameState == GameState.Play)
             {
-                CyveTix.Game.UI.ChooseBox.Show(new[] { "ABORT GAME", "CONTINUE" }, (result) => {
+                ChooseBox.Show(new[] { "ABORT GAME", "CONTINUE" }, (result) => {
                     if (result == 0)
                     {
                         CyveTix.Game.UI.UIScene.LoadScene(this.homeScene);

@@ -130,7 +130,7 @@ namespace CardGameSystem
                     var msg = I2.Loc.ScriptLocalization.Get(entry.Message);
                     ZalveTia.NotifyPanel.Show(
                         string.IsNullOrEmpty(msg) ? entry.Message : msg,
-                        ZalveTia.NotifyPanel.Position);
+                        ZalveTia.NotifyPanel.Position, 3f);
                     break;
                 case MessageType.Dialog:
                     ChooseMessageBox.Show("Invalid Move", "Foundation piles are filled automatically.", new string[] { "OK" });

@@ -9,7 +9,7 @@ using ZalveTia;
 using CyveTix.Game.Data;
 using CyveTix.Game.UI;
 using CardGameSystem.Theme;
-using SolitaireGames;
+using static CardGameSystem.SolitaireGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
@@ -184,7 +184,7 @@ namespace CardGameSystem
 
             url += "_" + I2.Loc.LocalizationManager.CurrentLanguageCode;
 
-            RulesDialog.Show(I2.Loc.ScriptLocalization.GAME_INFO, url, System.Text.Encoding.UTF8, new string[] { I2.Loc.ScriptLocalization.CLOSE });
+            RulesDialog.Show(I2.Loc.ScriptLocalization.GAME_INFO, url, System.Text.Encoding.UTF8, new string[] { I2.Loc.ScriptLocalization.CLOSE }, null);
         }
 
         public void ShowLeaderboard()

@@ -353,7 +353,7 @@ namespace CardGameSystem
                     }
                     else if (!notifyVisible)
                     {
-                        ZalveTia.SoundPlayer.PlaySound("menu", 1f);
+                        SoundPlayer.PlaySound("menu", 1f);
                         notifyVisible = true;
                         ZalveTia.NotifyPanel.Show(I2.Loc.ScriptLocalization.Not_enough_coins + "!", ZalveTia.NotifyPanel.Position, 3f, () => { notifyVisible = false; });
                     }
@@ -406,7 +406,7 @@ namespace CardGameSystem
                         // on its slot deck marks the card as held.
                         if (state == State.Select)
                         {
-                            ZalveTia.SoundPlayer.PlaySound(0, 1f);
+                            SoundPlayer.PlaySound(0, 1f);
                             card.CurrDeck.Picked = !card.CurrDeck.Picked;
                         }
                         if (state == State.Check)

@@ -1,10 +1,5 @@
 namespace CardGameSystem
 {
-    /// <summary>
-    /// Lifecycle order: Wait, Running, Finish (requested), Finished (about to end), Ended (removed
-    /// by manager).
-    /// </summary>
-    public enum TaskState { Wait, Running, Finish, Finished, Ended }
     public abstract class Task
     {
         public Task()

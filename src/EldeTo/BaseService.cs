@@ -2,9 +2,6 @@ using UnityEngine;
 
 namespace EldeTo
 {
-    public delegate void OnInitializeSucceeded<T>(T service);
-    public delegate void OnInitializeFailed(ServiceError error);
-
     /// <summary>
     /// Static members belong to each closed type, so every T has its own Services list, Current and
     /// events.

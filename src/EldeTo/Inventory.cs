@@ -489,7 +489,7 @@ namespace EldeTo
 
         private void InitUserData()
         {
-            EldeTo.UserDataValue[] userData = EconomySettings.Settings.GetUserData();
+            EldeTo.UserDataValue[] userData = EconomySettings.Settings.GetUserData().ToArray();
 
             foreach (EldeTo.UserDataValue data in userData)
             {
@@ -519,7 +519,7 @@ namespace EldeTo
 
         private void InitGameData()
         {
-            EldeTo.GameDataValue[] gameData = EconomySettings.Settings.GetGameData();
+            EldeTo.GameDataValue[] gameData = EconomySettings.Settings.GetGameData().ToArray();
 
             foreach (EldeTo.GameDataValue data in gameData)
             {
@@ -1183,7 +1183,7 @@ namespace EldeTo
         {
             if (GameData.ContainsKey(key))
             {
-                if (GameData[key].Type == GameDataType.Int)
+                if (GameData[key].Type == GameDataType.Integer)
                 {
                     int value;
 
@@ -1260,7 +1260,7 @@ namespace EldeTo
         {
             if (UserData.ContainsKey(key))
             {
-                if (UserData[key].Type == GameDataType.Int)
+                if (UserData[key].Type == GameDataType.Integer)
                 {
                     int value;
 
@@ -1425,7 +1425,7 @@ namespace EldeTo
 
         public void SetUserData(string key, int value)
         {
-            if (UserData.ContainsKey(key) && UserData[key].Type == GameDataType.Int)
+            if (UserData.ContainsKey(key) && UserData[key].Type == GameDataType.Integer)
             {
                 UserData[key].LocalValue = value.ToString();
 

@@ -9,13 +9,6 @@ using UnityEngine.SceneManagement;
 using CardGameDef;
 
 namespace EldeTo {
-    public interface ILoginController {
-        bool HasConfirmed ();
-        bool IsLoginTime ();
-        void Initialize ();
-        void LaunchLoginProcess ( System.Action<bool> callback );
-        void ConfirmPermissions ( System.Action<bool> callback );
-    }
 
     /// <summary>
     /// Singleton that picks the active player from three profiles (local, platform gamer and online
@@ -407,10 +400,6 @@ namespace EldeTo {
                         LocalProfile = result.Profile;
 
                         LoginCloudServiceWithLocalProfile ( callback );
-
-                        if ( callback != null ) {
-                            callback ( true );
-                        }
                     },
                     delegate ( ServiceError error ) {
                         // Login fails

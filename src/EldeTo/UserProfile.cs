@@ -354,6 +354,7 @@ namespace EldeTo
             json[localId] = LocalId;
             json[gamerId] = GamerId;
             json[facebookId] = FacebookId;
+            json[twitterId] = TwitterId;
 
             json[device_android] = DeviceIdAndroid;
             json[device_ios] = DeviceIdIos;

@@ -30,7 +30,7 @@ namespace ZalveTia
         public  static Color?  TitleColor;
 
         //--[ Static Functions ]-------------
-        public static void Show(string title, string message, string[] buttons, UnityAction<int> callback)
+        public static void Show(string title, string message, string[] buttons, UnityAction<int> callback = null)
         {
             // Needs a non-null title and 1 to 4 buttons, one per button slot; otherwise nothing is
             // shown. A null buttons array throws here.

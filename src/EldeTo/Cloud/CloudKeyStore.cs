@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace EldeTo.Cloud
 {
-    public delegate void KeyValueUpdated(string key, string value);
-
     /// <summary>
     /// On this platform the store holds nothing. Setters discard values, and getters return 0,
     /// false or an empty string.

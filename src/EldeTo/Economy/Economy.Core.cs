@@ -70,7 +70,7 @@ namespace EldeTo.Economy
 			return EconomySettings.Settings != null ? EconomySettings.Settings.catalogs.ToArray() : new Catalog[0];
 		}
 
-		public static Catalog GetCatalog(string name)
+		public static Catalog GetCatalog(string name = "")
 		{
 			return EconomySettings.Settings != null ? EconomySettings.Settings.FindCatalog(name) : null;
 		}
@@ -553,7 +553,7 @@ namespace EldeTo.Economy
 					PriceTag priceInfo = item.GetPriceInfo(currency);
 					// Only amount prices go to the cloud. Other price types are granted locally,
 					// with priceInfo.Time read as seconds of access.
-					if (priceInfo.PriceType == PriceType.Ammount)
+					if (priceInfo.PriceType == PriceType.Normal)
 					{
 						BaseService<ICloudService>.Current.PurchaseItem(itemId, currency, 
 						(purchaseResult)=>

@@ -129,6 +129,7 @@ namespace EldeTo.Purchase
 
         private void OnDestroy()
         {
+            Destroy();
             if (EventSystem.current != null)
             {
                 EventSystem.current.pixelDragThreshold = pixelDragThreshold;

@@ -8,11 +8,11 @@ using EldeTo.Gamer;
 using EldeTo.Social;
 using System.IO;
 using CyveTix.Game.UI;
+using ZalveTia;
 using CyveTix.Extensions;
-
+using GooglePlayGames;
 
 #if UNITY_ANDROID
-using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 #endif

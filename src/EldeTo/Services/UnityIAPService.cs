@@ -603,7 +603,7 @@ namespace EldeTo.Services
                             Dictionary<string, string> data = new Dictionary<string, string>();
                             data.Add("Store", sStore);
                             data.Add("ItemId", itemId);
-                            data.Add("TransactionID", transactionId);
+                            data.Add("TransactionId", transactionId);
                             data.Add("Receipt", product.receipt);
                             data.Add("Payload", payload);
                             data.Add("CurrencyCode", product.metadata.isoCurrencyCode);

@@ -7,7 +7,7 @@ namespace CyveTix.Game.Data
 	/// Asset that holds the ordered list of rows a statistics screen shows.
 	/// </summary>
 	[CreateAssetMenu(fileName = "StatView_", menuName = "Game System/Create Stat View")]
-	[UnityEngine.Serializable]
+	[System.Serializable]
 	public class StatisticsViewSettings : ScriptableObject
 	{
 		[SerializeField] public List<StatisticsViewData> stats = new List<StatisticsViewData>();

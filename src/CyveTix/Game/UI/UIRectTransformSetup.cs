@@ -3,8 +3,6 @@ using System.Collections;
 
 namespace CyveTix.Game.UI
 {
-	public delegate void OnOrientationChanged(ScreenOrientation orientation);
-
     public class UIRectTransformSetup : MonoBehaviour
     {
         public float LeftOffset = 0;    // in pixels
