@@ -64,7 +64,7 @@ public class CanfieldParameterSetup : MonoBehaviour
     private void Instance_OnGameLoaded()
     {
         // Falls back to 13 when no value was saved, so the marks then read "K".
-        var rank = GameStateManager.Instance.GetParameter<int>("RulesAcesBaseValue", 13);
+        var rank = GameStateManager.Instance.GetParameter("RulesAcesBaseValue", 13);
         SetupDecks(rank);
     }
 

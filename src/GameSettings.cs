@@ -338,7 +338,7 @@ public class GameSettings : MonoBehaviour {
 		if (items.Count > 0) {
 			CatalogItem item = items [UnityEngine.Random.Range (0, items.Count)];
 			selItem = item;
-			return GetIntFromString(item.ItemId) - 1;
+			return GetIntFromString(item.ItemId) - 2;
 		} 
 		selItem = null;
 		return -1;

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using CardGameSystem;
+using Shadow = UnityEngine.UI.Shadow;
 /// <summary>
 /// Draggable peg: grows while dragged, then glides into the hole picked by the table and triggers
 /// the end-of-game check.

@@ -229,6 +229,13 @@ public class MarbleTable : MonoBehaviour
                 (selected) =>
                 {
                     CardGameSystem.CardGameSetup.CallOnGameResultDialogClosed(GameModeId);
+                    LevelSelector.ShowWin(levels[Selected], (level) =>
+                    {
+                        Selected = levels.IndexOf(level);
+                        MarbleReporter.Instance.SetMode(level.id);
+                        CreateTable(level);
+                        moveCounter = 0;
+                    });
                 }
                 );
 

@@ -19,5 +19,4 @@ namespace EldeTo.Purchasing { }
 namespace MinigameExtentions { }
 namespace Network { }
 namespace Popup { }
-namespace SolitaireGames { }
 namespace TelneVia.ORF.SaveData { }

@@ -100,7 +100,7 @@ public class SudokuGameManager : MonoBehaviour
         {
             case SudokuGameMode.None:
                 SoundPlayer.PlaySound("menu", 1f);
-                CardGameSystem.CardGameSetup.CallOnExitGame(GameId);
+                CardGameSystem.CardGameSetup.CallOnExitGame(GameId, false);
                 UIScene.LoadScene("SelectGame");
                 break;
 
@@ -139,7 +139,7 @@ public class SudokuGameManager : MonoBehaviour
                 SudokuTable.Instance.Delete();
                 SudokuGameState.Mode = SudokuGameMode.None;
 
-                CardGameSystem.CardGameSetup.CallOnGameResultDialogClosed(GameId);
+                CardGameSystem.CardGameSetup.CallOnGameResultDialogClosed(GameId, false);
             });
     }
 

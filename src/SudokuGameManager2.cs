@@ -115,7 +115,7 @@ public class SudokuGameManager2 : MonoBehaviour
             case SudokuGameMode.None:
                 SoundPlayer.PlaySound("menu", 1f);
 
-                CardGameSystem.CardGameSetup.CallOnExitGame(GameId);
+                CardGameSystem.CardGameSetup.CallOnExitGame(GameId, false);
 
                 UIScene.LoadScene("SelectGame");
                 break;
@@ -154,7 +154,7 @@ public class SudokuGameManager2 : MonoBehaviour
                 SudokuTable2.Instance.Delete();
                 SudokuGameState.Mode = SudokuGameMode.None;
 
-                CardGameSystem.CardGameSetup.CallOnGameResultDialogClosed(GameId);
+                CardGameSystem.CardGameSetup.CallOnGameResultDialogClosed(GameId, false);
             });
     }
 

@@ -311,7 +311,7 @@ public class SudokuSolver
         {
             for (int i = 0; i < 9; i++)
             {
-                if (cells[j, i].IsSolved())
+                if (cells[j, i].value == 0 && cells[j, i].IsSolved())
                 {
                     counter++;
                     solvedCells++;

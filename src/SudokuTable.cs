@@ -616,12 +616,12 @@ public class SudokuTable : MonoBehaviour {
             // Clears the cell's own marks, then hides the placed colour's mark across its row,
             // column and block, since it can no longer go there.
             HideMarks(boxMove.currentBox);
-            HideMarks(boxMove.currentBox, ColorButtons.activeColor);
+            HideMarks(boxMove.currentBox, boxMove.id);
 
             iColor.a = 1.0f;
             image.color = iColor;
             image.sprite = sprites[boxMove.id];
-            boxes[boxMove.currentBox].colorId = ColorButtons.activeColor;
+            boxes[boxMove.currentBox].colorId = boxMove.id;
             Animation anim = image.GetComponent<Animation>();
             if (anim != null) {
                 AnimationClip clip = anim.GetClip("BlimBlim");

@@ -18,6 +18,7 @@ namespace Game.Tests
             Directory.CreateDirectory(dataPath);
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
             EngineLoop.Reset();
+            PlayFab.PlayFabStandIn.Reset();
         }
 
         public virtual void Dispose()

@@ -38,7 +38,7 @@ namespace CardGameSystem
             get
             {
                 // Busy only while the last queued playlist entry is exactly "W".
-                return playlist.Count > 0 && playlist[playlist.Count - 1] == "W";
+                return playlist.Count > 0 && playlist[playlist.Count - 1].StartsWith ( "[W]" );
             }
         }
 
@@ -330,7 +330,7 @@ namespace CardGameSystem
                             Debug.Log ( "Add command: " + command );
                             playlist.Add ( command );
                             // Stored waits start with "[W]", not "W".
-                            if ( command.StartsWith ( "W" ) )
+                            if ( command.StartsWith ( "[W]" ) )
                             {
                                 break;
                             }

@@ -71,6 +71,7 @@ namespace CardGameSystem
     [Serializable]
     public enum CardTurnState
     {
+        NONE = -1,
         Opening = 0,
         Open = 1,
         Closing = 2,

@@ -202,7 +202,7 @@ namespace CardGameSystem
         /// </summary>
         public void UpdateScale()
         {
-            if ((this.state == CardTurnState.Open) || (this.state == CardTurnState.OpenNorm))
+            if ((this.state == CardTurnState.Open) || (this.state == CardTurnState.Opening))
             {
                 this.ThemeScale = ThemeManager.Instance.CardFrontScale;
             }

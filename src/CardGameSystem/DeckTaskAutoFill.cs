@@ -59,18 +59,18 @@ namespace CardGameSystem {
                         if (fromDeck.Count > 0) {
                             Card topCard = fromDeck.TopCard();
                             CardTurnDirection direction = CardTurnDirection.None;
-                            CardRuleTurnState cardRule = targetDeck.GetComponent<CardRuleTurnState>();
+                            DeckTaskTopCardTurn cardRule = targetDeck.GetComponent<DeckTaskTopCardTurn>();
                             if (cardRule != null) {
                                 switch (cardRule.State) {
                                     // The card is turned with the Right direction during the move
                                     // when its face state conflicts with the target's
                                     // CardRuleTurnState.
-                                    case CardRuleTurnState.CardState.NeedClosed:
+                                    case DeckTaskTopCardTurn.TurnState.NeedClosed:
                                         if (topCard.State == CardTurnState.Open) {
                                             direction = CardTurnDirection.Right;
                                         }
                                         break;
-                                    case CardRuleTurnState.CardState.NeedOpened:
+                                    case DeckTaskTopCardTurn.TurnState.NeedOpened:
                                         if (topCard.State == CardTurnState.Close) {
                                             direction = CardTurnDirection.Right;
                                         }

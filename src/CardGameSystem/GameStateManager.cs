@@ -629,7 +629,7 @@ namespace CardGameSystem
       SaveGameInfo info = new SaveGameInfo()
       {
         FilePath = FileManager.FilePath(filename),
-        DateTime = System.IO.File.GetCreationTime(filename),
+        DateTime = System.IO.File.GetCreationTime(FileManager.FilePath(filename)),
         Slot = SolveSlot(filename),
         GameId = SolveGame(filename)
       };
@@ -652,7 +652,7 @@ namespace CardGameSystem
       SaveGameInfo info = new SaveGameInfo()
       {
         FilePath = FileManager.FilePath(filename),
-        DateTime = System.IO.File.GetCreationTime(filename),
+        DateTime = System.IO.File.GetCreationTime(FileManager.FilePath(filename)),
         Slot = SolveSlot(filename),
         GameId = SolveGame(filename)
       };

@@ -8,6 +8,9 @@ using CyveTix.Game.UI;
 using UnityEngine.Events;
 using I2.Loc;
 using ZalveTia;
+using Economy = EldeTo.Economy;
+using Purchase = EldeTo.Purchase;
+using Gamer = EldeTo.Gamer;
 
 namespace CardGameSystem
 {

@@ -9,7 +9,7 @@ using ZalveTia;
 using CyveTix.Game.Data;
 using CyveTix.Game.UI;
 using CardGameSystem.Theme;
-using static CardGameSystem.SolitaireGames;
+using Store = CardGameSystem.SolitaireGames.Store;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;

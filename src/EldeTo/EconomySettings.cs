@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using System;
 using System.Globalization;
 using Sirenix.OdinInspector;

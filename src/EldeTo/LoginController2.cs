@@ -228,6 +228,7 @@ namespace EldeTo
 
         void OpenRealLoginPanel(Action<bool> loginCallback)
         {
+            SocialService.SelectService("PlayFabService");
             var data = new Dictionary<string, string>();
 
             Login.PFLoginPanel.Show(

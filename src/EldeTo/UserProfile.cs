@@ -83,7 +83,7 @@ namespace EldeTo
 
         public static IUserProfile GetUserProfile(string service)
         {
-            return UserProfile.Get(GetUserId(service));
+            return HasUserProfile(service) ? UserProfile.Get(GetUserId(service)) : null;
         }
 
         public static void DelUserProfile(string service)

@@ -411,7 +411,7 @@ namespace Sokoban
 				mode = GameMode.None;
 				ChooseBox.Show(ScriptLocalization.PLAY_MORE, new string [] { ScriptLocalization.BECOME_PREMIUM, ScriptLocalization.CANCEL }, (selected) => {
 					if (selected == 0)
-						GameSettings.PremiumUser (null as string);
+						GameSettings.PremiumUser (null);
 				});
 			}
 		}

@@ -12,6 +12,7 @@ namespace Sokoban
 	    public enum Type
 		{
 			Floor = 0,
+			Empty = Floor,
 			Wall = 1,
 			Target = 2
 		};

@@ -66,7 +66,23 @@ namespace UnityEngine.EventSystems
         public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
         public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
+        GameObject press;
+
+        // The object that got the press; the one before it stays as lastPress (for counting clicks).
+        public GameObject pointerPress
+        {
+            get { return press; }
+            set
+            {
+                if (press != value)
+                {
+                    lastPress = press;
+                    press = value;
+                }
+            }
+        }
+
+        public GameObject lastPress { get; private set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public bool eligibleForClick { get; set; }

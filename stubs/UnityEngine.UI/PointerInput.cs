@@ -45,7 +45,7 @@ namespace UnityEngine.EventSystems
             if (pressed == null)
                 pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
             float time = Time.unscaledTime;
-            data.clickCount = pressed != null && pressed == data.pointerPress && time - data.clickTime < 0.3f ? data.clickCount + 1 : 1;
+            data.clickCount = pressed != null && pressed == data.lastPress && time - data.clickTime < 0.3f ? data.clickCount + 1 : 1;
             data.clickTime = time;
             data.pointerPress = pressed;
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);

@@ -86,6 +86,9 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             SceneManagement.SceneManager.Reset();
             Application.Reset();
+            AudioListener.pause = false;
+            AudioListener.volume = 1f;
+            Social.Active = null;
         }
 
         // Sends OnApplicationPause to every live script, as Unity does when the app goes to or comes from the background.

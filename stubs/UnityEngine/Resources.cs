@@ -4,7 +4,7 @@
 // - <path>.prefab.json: a prefab, {"name", "active", "tag", "components": [{"type", "enabled", "fields"}], "children"},
 //   where an Object field names another object of the prefab by its path in the tree ("" for the root,
 //   "A/B" below it; "path#Type" picks a component), or else a Resources path;
-// - <path>.png: a Texture2D or Sprite. Loaded assets are kept, so a path gives the same object each time.
+// - <path>.png: a Texture2D or Sprite; missing art and sound are blank placeholders. Loaded assets are kept, so a path gives the same object each time.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -133,6 +133,14 @@ namespace UnityEngine
                 foreach (string extension in new[] { ".txt", ".bytes", ".json" })
                     if (File.Exists(basePath + extension))
                         return new TextAsset(File.ReadAllBytes(basePath + extension));
+            // Missing art and sound are blank placeholders.
+            if (type == typeof(Texture2D) || type == typeof(Sprite))
+            {
+                var blank = new Texture2D(2, 2);
+                return type == typeof(Texture2D) ? (Object)blank : Sprite.Create(blank, new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
+            }
+            if (type == typeof(AudioClip))
+                return AudioClip.Create(Path.GetFileName(basePath), 44100, 1, 44100, false);
             return null;
         }
 

@@ -21,11 +21,12 @@ namespace UnityEngine
 
         internal void CopyLocal(Transform other)
         {
-            position3 = other.position3;
             rotation4 = other.rotation4;
             scale3 = other.scale3;
             if (this is RectTransform rt && other is RectTransform ro)
                 rt.CopyRect(ro);
+            else
+                localPosition = other.localPosition;
         }
 
         public Transform parent
@@ -169,7 +170,7 @@ namespace UnityEngine
             return current;
         }
 
-        public Vector3 localPosition
+        public virtual Vector3 localPosition
         {
             get { return position3; }
             set { position3 = value; hasChanged = true; }
@@ -195,7 +196,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return parentTransform == null ? position3 : parentTransform.TransformPoint(position3); }
+            get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
             set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
         }
 
@@ -239,7 +240,7 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            Vector3 local = position3 + rotation4 * Vector3.Scale(scale3, point);
+            Vector3 local = localPosition + rotation4 * Vector3.Scale(scale3, point);
             return parentTransform == null ? local : parentTransform.TransformPoint(local);
         }
 
@@ -251,7 +252,7 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 inParent = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
-            Vector3 unrotated = Quaternion.Inverse(rotation4) * (inParent - position3);
+            Vector3 unrotated = Quaternion.Inverse(rotation4) * (inParent - localPosition);
             return new Vector3(Divide(unrotated.x, scale3.x), Divide(unrotated.y, scale3.y), Divide(unrotated.z, scale3.z));
         }
 
@@ -269,7 +270,7 @@ namespace UnityEngine
         {
             get
             {
-                Matrix4x4 local = Matrix4x4.TRS(position3, rotation4, scale3);
+                Matrix4x4 local = Matrix4x4.TRS(localPosition, rotation4, scale3);
                 return parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
             }
         }
@@ -335,6 +336,8 @@ namespace UnityEngine
         Vector2 maxAnchor = new Vector2(0.5f, 0.5f);
         Vector2 pivotPoint = new Vector2(0.5f, 0.5f);
         Vector2 size = new Vector2(100f, 100f);
+        Vector2 anchored;
+        float depth;
 
         internal void CopyRect(RectTransform other)
         {
@@ -342,16 +345,34 @@ namespace UnityEngine
             maxAnchor = other.maxAnchor;
             pivotPoint = other.pivotPoint;
             size = other.size;
+            anchored = other.anchored;
+            depth = other.depth;
         }
 
+        // A parent that is not a RectTransform gives a rect of no size at its origin, as in Unity.
         Rect ParentRect
         {
             get
             {
                 var parentRect = parent as RectTransform;
-                if (parentRect != null)
-                    return parentRect.rect;
-                return new Rect(-Screen.width * 0.5f, -Screen.height * 0.5f, Screen.width, Screen.height);
+                return parentRect != null ? parentRect.rect : new Rect(0f, 0f, 0f, 0f);
+            }
+        }
+
+        // The stored value is anchoredPosition; the local position follows the parent's rect.
+        public override Vector3 localPosition
+        {
+            get
+            {
+                Vector2 reference = AnchorReference;
+                return new Vector3(reference.x + anchored.x, reference.y + anchored.y, depth);
+            }
+            set
+            {
+                Vector2 reference = AnchorReference;
+                anchored = new Vector2(value.x - reference.x, value.y - reference.y);
+                depth = value.z;
+                hasChanged = true;
             }
         }
 
@@ -380,41 +401,33 @@ namespace UnityEngine
 
         public Vector2 anchoredPosition
         {
-            get
-            {
-                Vector2 reference = AnchorReference;
-                return new Vector2(localPosition.x - reference.x, localPosition.y - reference.y);
-            }
-            set
-            {
-                Vector2 reference = AnchorReference;
-                localPosition = new Vector3(reference.x + value.x, reference.y + value.y, localPosition.z);
-            }
+            get { return anchored; }
+            set { anchored = value; hasChanged = true; }
         }
 
         public Vector3 anchoredPosition3D
         {
-            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
+            get { return new Vector3(anchored.x, anchored.y, depth); }
+            set { anchored = new Vector2(value.x, value.y); depth = value.z; }
         }
 
         // Setting anchors or pivot keeps anchoredPosition and sizeDelta, as Unity does.
         public Vector2 anchorMin
         {
             get { return minAnchor; }
-            set { Vector2 a = anchoredPosition; minAnchor = value; anchoredPosition = a; }
+            set { minAnchor = value; }
         }
 
         public Vector2 anchorMax
         {
             get { return maxAnchor; }
-            set { Vector2 a = anchoredPosition; maxAnchor = value; anchoredPosition = a; }
+            set { maxAnchor = value; }
         }
 
         public Vector2 pivot
         {
             get { return pivotPoint; }
-            set { Vector2 a = anchoredPosition; pivotPoint = value; anchoredPosition = a; }
+            set { pivotPoint = value; }
         }
 
         public Vector2 sizeDelta
