@@ -229,7 +229,114 @@ namespace Game.Tests
             EndScene(modeId, "Klondike");
         }
 
+        // Canfield: the first card dealt sets the foundations' base rank; a reserve refills the four piles.
+        void Canfield()
+        {
+            BeginScene();
+            Add<CanfieldParameterSetup>(Child("Parameters"));
+            var aces = Rules("RulesAces", go =>
+            {
+                Build(go, -1, SuitOrder.Same, RankOrder.IncByOne, 1, 13).AceOnKing = true;
+                TakeRun(go, SuitOrder.Any, RankOrder.Any, 1, true);
+                Add<DeckSolvedBasicFoundation>(go, s => s.CardCount = 13);
+            });
+            var kings = Rules("RulesKings", go =>
+            {
+                Build(go, -1, SuitOrder.AlternativeColor, RankOrder.DecByOne, -1, -1).KingOnAce = true;
+                TakeRun(go, SuitOrder.AlternativeColor, RankOrder.DecByOne).KingOnAce = true;
+                Add<DeckSolvedEmpty>(go);
+                Add<DeckASBasicGame>(go, a => { a.SuitOrder = SuitOrder.Any; a.RankOrder = RankOrder.Any; });
+            });
+            var single = Rules("RulesSingle", go =>
+            {
+                Add<DeckRuleNone>(go);
+                TakeRun(go, SuitOrder.Any, RankOrder.Any, 1, true);
+                Add<DeckSolvedEmpty>(go);
+                Add<DeckAutoSolvableEmpty>(go);
+            });
+            var pack = Rules("RulesPack", go =>
+            {
+                Add<DeckRuleNone>(go);
+                Add<HandRuleBasicPack>(go, h => h.HowManyCardsTaked = 3);
+                Add<DeckSolvedEmpty>(go);
+                Add<DeckAutoSolvableEmpty>(go);
+            }, c => { c.AutoDirection = CardTurnDirection.Right; c.CanBeDragged = false; });
+            pack.AutoTarget = Pile("DeckW", single);
+            Pile("DeckR", single, go => Add<DeckTaskTopCardTurn>(go, t => t.State = DeckTaskTopCardTurn.TurnState.NeedOpened));
+            Pile("DeckP", pack, go =>
+            {
+                Add<PackRuleTurnDeck>(go, p => { p.TurnSourceDeck = decks["DeckW"]; p.TurnCount = -1; });
+                Add<DeckMovesCheckEmpty>(go);
+            });
+            var groups = new[] { Group("GroupKings", "K4"), Group("GroupWaste", "W"), Group("GroupReserve", "R") };
+            foreach (string name in Names("DeckK", 4))
+                Pile(name, kings, go =>
+                {
+                    Add<DeckTaskAutoFill>(go, f => { f.fromDecks = Named("DeckR"); f.Compare = NumberCompare.MoreOrSame; });
+                    Add<DeckMovesCheckBasicGame>(go, m => m.deckGroups = groups);
+                });
+            foreach (string name in Names("DeckA", 4))
+                Pile(name, aces, go =>
+                {
+                    Add<DeckAutoSolveBasicGame>(go, a => a.decksToSolve = Named(Names("DeckK", 4)));
+                    Add<DeckMovesCheckBasicGame>(go, m => m.deckGroups = groups);
+                });
+            EndScene("Canfield", "Canfield");
+        }
+
+        // Penguin: the beak sets the base rank, its three fellows start the foundations; seven cells hold one card.
+        void Penguin()
+        {
+            BeginScene();
+            Add<PenguinParameterSetup>(Child("Parameters"));
+            DeckRuleBasicGame acesRule = null;
+            var aces = Rules("RulesAces", go =>
+            {
+                acesRule = Build(go, -1, SuitOrder.Same, RankOrder.IncByOne, 1, 13);
+                acesRule.AceOnKing = true;
+                TakeRun(go, SuitOrder.Any, RankOrder.Any, 1, true);
+                Add<DeckSolvedBasicFoundation>(go, s => s.CardCount = 13);
+            });
+            var kings = Rules("RulesKings", go =>
+            {
+                Build(go, -1, SuitOrder.Same, RankOrder.DecByOne, -1, -1).KingOnAce = true;
+                TakeRun(go, SuitOrder.Same, RankOrder.DecByOne).KingOnAce = true;
+                Add<DeckSolvedEmpty>(go);
+                Add<DeckASBasicGame>(go, a => { a.SuitOrder = SuitOrder.Same; a.RankOrder = RankOrder.DecByOne; a.KingOnAce = true; });
+            });
+            var cells = Rules("RulesCells", go =>
+            {
+                Build(go, -1, SuitOrder.Any, RankOrder.Any, 1, 1);
+                TakeRun(go, SuitOrder.Any, RankOrder.Any, 1, true);
+                Add<DeckSolvedEmpty>(go);
+            });
+            var none = Rules("RulesPack", go => { Add<DeckRuleNone>(go); Add<HandRuleNone>(go); Add<DeckSolvedEmpty>(go); });
+            Pile("DeckP", none);
+            var groups = new[] { Group("GroupKings", "K7"), Group("GroupCells", "C7") };
+            foreach (string name in Names("DeckC", 7))
+                Pile(name, cells, go => Add<DeckMovesCheckBasicGame>(go, m => m.deckGroups = groups));
+            foreach (string name in Names("DeckK", 7))
+                Pile(name, kings, go => Add<DeckMovesCheckBasicGame>(go, m => m.deckGroups = groups));
+            foreach (string name in Names("DeckA", 4))
+                Pile(name, aces, go =>
+                {
+                    Add<PenguinDeckDealRules>(go, d => d.bGame = acesRule);
+                    Add<DeckAutoSolveBasicGame>(go, a => a.decksToSolve = Named(Names("DeckK", 7).Concat(Names("DeckC", 7)).ToArray()));
+                    Add<DeckMovesCheckBasicGame>(go, m => m.deckGroups = groups);
+                });
+            EndScene("Penguin_Suit4", "Penguin");
+        }
+
         // ---------- driving it ----------
+
+        // The app is left and started again: a new engine, the same data folder.
+        void Restart(Action scene)
+        {
+            EngineLoop.Reset();
+            decks.Clear();
+            scene();
+            Frames(1f);
+        }
 
         void Frames(float seconds)
         {
@@ -304,9 +411,14 @@ namespace Game.Tests
             Frames(0.1f);
         }
 
+        static string Name(Card c)
+        {
+            return c.Suit.ToString()[0] + c.Rank.ToString();
+        }
+
         static string Cards(Deck deck)
         {
-            return string.Join(" ", deck.CardList.Select(c => c.Suit.ToString()[0] + c.Rank.ToString() + (c.State == CardTurnState.Open ? "+" : "-")));
+            return string.Join(" ", deck.CardList.Select(c => Name(c) + (c.State == CardTurnState.Open ? "+" : "-")));
         }
 
         string Table()
@@ -528,6 +640,136 @@ namespace Game.Tests
             Assert.Equal(GameState.ShowResults, game.GameState);
             Assert.Empty(Object.FindObjectsOfType<CardSprite>());
             Assert.NotNull(Object.FindObjectOfType<SingleResultDialog>());
+        }
+
+        static readonly string[] RankText = { "A", "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
+
+        [Fact]
+        public void CanfieldBaseRankComesFromTheFirstCardAndIsKeptInTheSave()
+        {
+            Canfield();
+            Deal(11);
+            Card baseCard = decks["DeckA1"].TopCard();
+            Assert.Equal(1, decks["DeckA1"].Count);
+            var rules = GameObject.Find("RulesAces").GetComponent<DeckRuleBasicGame>();
+            Assert.Equal(baseCard.Rank, rules.RankStartWith);
+            Assert.Equal(baseCard.Rank, GameStateManager.Instance.GetParameter("RulesAcesBaseValue", 0));
+            Assert.All(Names("DeckA", 4), n => Assert.Equal(RankText[baseCard.Rank], decks[n].GetComponentInChildren<TableauDeckMark>().Text));
+            Assert.Equal(13, decks["DeckR"].Count);
+            Assert.Equal(CardTurnState.Open, decks["DeckR"].TopCard().State);
+            Assert.All(Names("DeckK", 4), n => Assert.Equal(1, decks[n].Count));
+            Assert.Equal(34, decks["DeckP"].Count);
+
+            var others = CardManager.GetCards().Where(c => c.Rank != baseCard.Rank).Take(5).Select(Name).ToArray();
+            string fellow = (baseCard.Suit == Suit.Heart ? "S" : "H") + baseCard.Rank;
+            Lay("DeckA1: " + Name(baseCard) + "+", "DeckK1: " + fellow + "+", "DeckR: " + others[0] + "- " + others[1] + "+",
+                "DeckK2: " + others[2] + "+", "DeckK3: " + others[3] + "+", "DeckK4: " + others[4] + "+");
+            Drag(At(Get(fellow)), At(decks["DeckA2"]));
+            Settle();
+            Assert.Equal(fellow + "+", Cards(decks["DeckA2"]));
+            Assert.Equal(others[1] + "+", Cards(decks["DeckK1"]));
+            Assert.Equal(others[0] + "+", Cards(decks["DeckR"]));
+            string table = Table();
+            EngineLoop.Pause(true);
+            Restart(Canfield);
+            Assert.Equal(GameState.Play, game.GameState);
+            Assert.Equal(table, Table());
+            Assert.Equal(baseCard.Rank, GameObject.Find("RulesAces").GetComponent<DeckRuleBasicGame>().RankStartWith);
+            Assert.Equal(RankText[baseCard.Rank], decks["DeckA4"].GetComponentInChildren<TableauDeckMark>().Text);
+        }
+
+        [Fact]
+        public void PenguinBeakSetsTheBaseAndItsFellowsStartTheFoundations()
+        {
+            Penguin();
+            Deal(2);
+            Card beak = decks["DeckK1"].BottomCard();
+            int rank = beak.Rank;
+            Assert.All(Names("DeckK", 7), n => Assert.Equal(7, decks[n].Count));
+            Assert.All(Names("DeckA", 3), n => Assert.Equal(rank, decks[n].TopCard().Rank));
+            Assert.Equal(0, decks["DeckA4"].Count);
+            Assert.Equal(0, decks["DeckP"].Count);
+            Assert.Equal(rank, GameObject.Find("RulesAces").GetComponent<DeckRuleBasicGame>().RankStartWith);
+            Assert.Equal(rank == 1 ? 13 : rank - 1, GameObject.Find("RulesKings").GetComponent<DeckRuleBasicGame>().RankStartWith);
+            Assert.Equal(rank, GameStateManager.Instance.GetParameter("RulesKingsBaseValue", 0));
+        }
+
+        [Fact]
+        public void ContinueLaterSavesTheGameAndTheNextStartLoadsIt()
+        {
+            Klondike();
+            Deal(4);
+            Tap(At(decks["DeckP"]));
+            Settle();
+            Frames(3f);
+            string table = Table();
+            var state = GameStateManager.Instance;
+            int moves = state.MoveCount;
+            TimeSpan time = state.GameTime;
+            EngineLoop.Pause(true);
+            string file = System.IO.Path.Combine(dataPath, "SaveGame_Klondike_Draw1.txt");
+            Assert.True(System.IO.File.Exists(file));
+            Restart(() => Klondike());
+            Assert.Equal(GameState.Play, game.GameState);
+            Assert.Equal(table, Table());
+            Assert.Equal(4, state.Seed);
+            Assert.InRange(state.GameTime, time, time + TimeSpan.FromSeconds(1.5));
+            Assert.False(System.IO.File.Exists(file));
+            game.UndoButton();
+            Settle();
+            Assert.Equal(24, decks["DeckP"].Count);
+            Assert.Equal(0, decks["DeckW"].Count);
+        }
+
+        [Fact]
+        public void DemoIsRecordedAndReplaysToTheSameTable()
+        {
+            Klondike();
+            Frames(1f);
+            var demo = AutoPlayControl.Instance;
+            demo.Reset();
+            demo.State = AutoPlayState.Record;
+            Tap(At(decks["DeckP"]));
+            Settle();
+            for (int i = 0; i < 3; i++)
+            {
+                Tap(At(decks["DeckP"]));
+                Settle();
+            }
+            demo.SaveGame();
+            demo.State = AutoPlayState.None;
+            string recorded = Table();
+            string[] lines = System.IO.File.ReadAllLines(System.IO.Path.Combine(dataPath, "HG_Klondike_Draw1.txt"));
+            Assert.Equal(GameStateManager.Instance.Seed.ToString(), lines[0]);
+            Assert.Equal(new[] { "[S]", "[W]2" }, lines.Skip(3).Take(2));
+            Assert.Equal(3, lines.Count(l => l.StartsWith("[C]")));
+
+            // Replayed as the demo set-up does it, from the recording just made.
+            game.SetupNewGame();
+            demo.LoadGameR();
+            demo.State = AutoPlayState.Play;
+            DeckManager.DestroyCards();
+            dealer.FillDeck(demo.Seed, true, demo.DealerMin, demo.DealerMax);
+            Frames(1f);
+            Tap(At(decks["DeckP"]));
+            for (int i = 0; i < 400 && !demo.IsEnded; i++)
+                Frames(0.05f);
+            Assert.Equal(AutoPlayState.Ended, demo.State);
+            Assert.Equal(recorded, Table());
+        }
+
+        [Fact]
+        public void DemoModePlaysTheShippedRecordingWithoutThePlayer()
+        {
+            Klondike();
+            GameManager.AutoPlay = true;
+            Frames(1.5f);
+            Assert.Equal(AutoPlayState.Play, AutoPlayControl.Instance.State);
+            Assert.False(game.AcceptTouches());
+            for (int i = 0; i < 2000 && AutoPlayControl.Instance.State == AutoPlayState.Play; i++)
+                Frames(0.05f);
+            Assert.Equal(AutoPlayState.Ended, AutoPlayControl.Instance.State);
+            Assert.True(GameStateManager.Instance.MoveCount > 0);
         }
     }
 }

@@ -112,6 +112,7 @@ namespace Game.Tests
 
         static void Choose(string label)
         {
+            EngineLoop.Frame(Step);
             ChooseBox box = Object.FindObjectOfType<ChooseBox>();
             Button button = box.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<TMP_Text>()?.text == label);
             PointerInput.Click(button.gameObject);
@@ -246,10 +247,8 @@ namespace Game.Tests
         {
             StartServices();
             PurchasePanel.Show(new[] { "RM" }, new[] { "Games", "Items", "Coins" });
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "PurchasePanel"; i++)
-            {
-                EngineLoop.Frame(Step);
-            }
+            EngineLoop.Run(3f, Step);
+            Assert.Equal("PurchasePanel", SceneManager.GetActiveScene().name);
             PurchasePanel panel = StoreScreen();
             Assert.True(PurchasePanel.IsOpen);
             Assert.Equal(new[] { "Fifteens", "Clock", "SpeedTest" }, Rows(panel));
