@@ -95,6 +95,7 @@ namespace Game.Tests
             PurchasePanel panel = root.AddComponent<PurchasePanel>();
             panel.BasePanel = Resources.Load<PurchasePanelItem>("UI/PurchasePanelItem");
             panel.ItemPanel = Child(root, "Items").transform;
+            ((RectTransform)panel.ItemPanel).anchoredPosition = new Vector2(0f, -300f);
             panel.DropMenus = new[] { DropList(root, "Groups"), DropList(root, "Currencies") };
             panel.CurrencySelectionMenu = panel.DropMenus[1].gameObject;
             panel.RestoreButton = Child(root, "Restore").transform;
@@ -115,7 +116,7 @@ namespace Game.Tests
             EngineLoop.Frame(Step);
             ChooseBox box = Object.FindObjectOfType<ChooseBox>();
             Button button = box.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<TMP_Text>()?.text == label);
-            PointerInput.Click(button.gameObject);
+            PointerInput.Click((Vector2)button.transform.position + new Vector2(0f, 10f));
             for (int i = 0; i < 120 && box != null; i++)
             {
                 EngineLoop.Frame(Step);
@@ -265,6 +266,21 @@ namespace Game.Tests
             SceneManager.LoadScene("mainScene2");
             EngineLoop.Frame(Step);
             Assert.False(PurchasePanel.IsOpen);
+        }
+
+        [Fact]
+        public void PurchaseDialog_OffersTheGroupsItems_AndAnswersWhenClosed()
+        {
+            StartServices();
+            int answer = 0;
+            PurchaseDialog.Show(new[] { "RM" }, new[] { "Coins" }, a => answer = a);
+            PurchaseDialog dialog = Object.FindObjectOfType<PurchaseDialog>();
+            Assert.Equal(new[] { "Coins100" }, dialog.GetComponentsInChildren<PurchasePanelItem>().Select(r => r.title.text));
+
+            PointerInput.Click(dialog.transform.Find("Close").gameObject);
+            EngineLoop.Run(1f, Step);
+            Assert.True(dialog == null);
+            Assert.Equal(-1, answer);
         }
     }
 }
