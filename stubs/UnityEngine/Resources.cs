@@ -169,7 +169,14 @@ namespace UnityEngine
             if (node.TryGetProperty("components", out value))
                 foreach (JsonElement entry in value.EnumerateArray())
                 {
-                    Type type = FindType(entry.GetProperty("type").GetString());
+                    string typeName = entry.GetProperty("type").GetString();
+                    Type type = FindType(typeName);
+                    if (type == null)
+                    {
+                        // As in Unity, a prefab whose script is missing loads without it.
+                        Debug.LogWarning("The referenced script (" + typeName + ") on " + go.name + " is missing!");
+                        continue;
+                    }
                     Component component = go.AddComponent(type);
                     JsonElement setting;
                     if (entry.TryGetProperty("enabled", out setting) && component is Behaviour behaviour)
@@ -218,7 +225,7 @@ namespace UnityEngine
                 if (type != null)
                     return type;
             }
-            throw new ArgumentException("No component type named " + name);
+            return null;
         }
     }
 }
