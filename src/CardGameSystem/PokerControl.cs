@@ -173,7 +173,7 @@ namespace CardGameSystem
             TaskManager.Instance.AddTask(task);
             // Unknown means move without flipping. Any other direction queues a turn that shares
             // the move's wait and duration so the flip runs during the flight.
-            if (direction != CardTurnDirection.Unknown)
+            if (direction != CardTurnDirection.None)
             {
                 CardTaskTurn turn = new CardTaskTurn(task.WaitTime, task.TaskTime, null)
                 {
@@ -334,7 +334,7 @@ namespace CardGameSystem
 
         public void Click(Card card, PointerEventData data)
         {
-            Debug.Log("PokerControl.Click() - Card: " + card.ToString());
+            Debug.Log("PokerControl.Click() - Card: " + card);
             if ((card != null) && !card.Locked)
             {
                 // Dealing needs all four conditions: the game is waiting for a deal, the click is

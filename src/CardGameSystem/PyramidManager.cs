@@ -357,7 +357,7 @@ namespace CardGameSystem
             {
                 var markers = Instantiate(hintMark);
                 markers.transform.SetParent(card.transform, worldPositionStays: true);
-                markers.Setup(card, hintScale: 1.1f);
+                markers.Setup(card, scale: 1.1f);
             }
         }
 

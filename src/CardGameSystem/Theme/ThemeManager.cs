@@ -417,7 +417,7 @@ namespace CardGameSystem.Theme
         public void SetThemeSelectedDeckMark(int index, int value)
         {
             // Values are stored as single characters, so 0..9 round-trip as digits.
-            string dm = PlayerPrefs.GetString("ThemeDeckMark2", "00000000000000000000");
+            string dm = PlayerPrefs.GetString("ThemeDeckMark2", "01230567890000000000");
             char[] temp = dm.ToCharArray();
 
             // put data into char
