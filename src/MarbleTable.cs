@@ -158,7 +158,7 @@ public class MarbleTable : MonoBehaviour
     public void GoHome()
     {
         SoundPlayer.PlaySound(0, 1f);
-        CardGameSystem.CardGameSetup.CallOnExitGame(GameModeId);
+        CardGameSystem.CardGameSetup.CallOnExitGame(GameModeId, false);
         UIScene.LoadScene("SelectGame");
     }
 
@@ -228,7 +228,7 @@ public class MarbleTable : MonoBehaviour
                 ScriptLocalization.SOLVED, ScriptLocalization.TIME, timeString, ScriptLocalization.MOVES, itemString,
                 (selected) =>
                 {
-                    CardGameSystem.CardGameSetup.CallOnGameResultDialogClosed(GameModeId);
+                    CardGameSystem.CardGameSetup.CallOnGameResultDialogClosed(GameModeId, false);
                     LevelSelector.ShowWin(levels[Selected], (level) =>
                     {
                         Selected = levels.IndexOf(level);

@@ -72,9 +72,11 @@ namespace UnityEngine
         // Destroys every object and clears what the stand-in keeps (for tests).
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToList())
-                if (go.transform.parent == null)
-                    DestroyNow(go);
+            // What OnDestroy creates while the objects go is destroyed too.
+            for (int guard = 0; guard < 10 && objects.Count > 0; guard++)
+                foreach (GameObject go in objects.ToList())
+                    if (!go.isDestroyed && go.transform.parent == null)
+                        DestroyNow(go);
             objects.Clear();
             pendingStart.Clear();
             pendingDestroy.Clear();
@@ -89,6 +91,7 @@ namespace UnityEngine
             AudioListener.pause = false;
             AudioListener.volume = 1f;
             Social.Active = null;
+            Screen.Reset();
         }
 
         // Sends OnApplicationPause to every live script, as Unity does when the app goes to or comes from the background.

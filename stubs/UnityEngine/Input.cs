@@ -208,5 +208,13 @@ namespace UnityEngine
             width = newWidth;
             height = newHeight;
         }
+
+        internal static void Reset()
+        {
+            SetResolution(1080, 1920, true);
+            dpi = 420f;
+            orientation = ScreenOrientation.Portrait;
+            sleepTimeout = SleepTimeout.SystemSetting;
+        }
     }
 }

@@ -85,14 +85,19 @@ namespace UnityEngine
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
+            return LoadAll(path, typeof(T)).Cast<T>().ToArray();
+        }
+
+        public static Object[] LoadAll(string path, Type type)
+        {
             string folder = Path.Combine(Root, path);
             if (!Directory.Exists(folder))
-                return new T[0];
+                return new Object[0];
             return Directory.GetFiles(folder)
                 .Select(f => Path.GetRelativePath(Root, f).Replace('\\', '/'))
                 .Select(f => f.EndsWith(".prefab.json") ? f.Substring(0, f.Length - 12) : Path.ChangeExtension(f, null))
                 .Distinct().OrderBy(f => f, StringComparer.Ordinal)
-                .Select(Load<T>).Where(a => a != null).ToArray();
+                .Select(f => Load(f, type)).Where(a => a != null).ToArray();
         }
 
         public static void UnloadAsset(Object asset)

@@ -212,8 +212,7 @@ namespace CyveTix.Game.Asset
             Object[] assets;
             if (!cache.TryGetValue(folder + "|" + task.type.Name, out assets))
             {
-                var loadAll = typeof(Resources).GetMethod("LoadAll", new Type[] { typeof(string) }).MakeGenericMethod(task.type);
-                assets = (Object[])loadAll.Invoke(null, new object[] { folder });
+                assets = Resources.LoadAll(folder, task.type);
                 cache[folder + "|" + task.type.Name] = assets;
             }
 
