@@ -39,5 +39,10 @@ namespace TMPro
     [RequireComponent(typeof(MeshRenderer))]
     public class TextMeshPro : TMP_Text
     {
+        // A 3D text is drawn by its MeshRenderer, under no canvas, so no graphic raycaster sees it.
+        public TextMeshPro()
+        {
+            raycastTarget = false;
+        }
     }
 }
