@@ -80,6 +80,14 @@ namespace UnityEngine.UI
         static readonly List<KeyValuePair<RectTransform, int>> deferred = new List<KeyValuePair<RectTransform, int>>();
         static bool rebuilding;
 
+        // Nothing is marked at the start (EngineLoop.Reset).
+        internal static void Reset()
+        {
+            pending.Clear();
+            deferred.Clear();
+            rebuilding = false;
+        }
+
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
         {
             Rebuild(layoutRoot);

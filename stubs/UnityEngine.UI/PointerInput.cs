@@ -9,6 +9,12 @@ namespace UnityEngine.EventSystems
     {
         static readonly Dictionary<int, PointerEventData> pointers = new Dictionary<int, PointerEventData>();
 
+        // No pointer is down at the start (EngineLoop.Reset).
+        internal static void Reset()
+        {
+            pointers.Clear();
+        }
+
         internal static PointerEventData Find(int pointerId)
         {
             PointerEventData data;

@@ -89,6 +89,7 @@ namespace UnityEngine
         {
             openedURLs.Clear();
             isQuitting = false;
+            targetFrameRate = -1;
         }
     }
 }

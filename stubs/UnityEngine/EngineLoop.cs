@@ -92,6 +92,10 @@ namespace UnityEngine
             AudioListener.volume = 1f;
             Social.Active = null;
             Screen.Reset();
+            QualitySettings.Reset();
+            RemoteSettings.Reset();
+            EventSystems.PointerInput.Reset();
+            UI.LayoutRebuilder.Reset();
         }
 
         // Sends OnApplicationPause to every live script, as Unity does when the app goes to or comes from the background.

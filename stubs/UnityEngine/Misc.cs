@@ -30,6 +30,14 @@ namespace UnityEngine
         {
             return qualityLevel;
         }
+
+        internal static void Reset()
+        {
+            vSyncCount = 1;
+            antiAliasing = 0;
+            pixelLightCount = 4;
+            qualityLevel = 0;
+        }
     }
 
     public static class GUI
@@ -91,6 +99,11 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "")
         {
             return defaultValue;
+        }
+
+        internal static void Reset()
+        {
+            Updated = null;
         }
     }
 }

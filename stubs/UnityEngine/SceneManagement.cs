@@ -203,6 +203,9 @@ namespace UnityEngine.SceneManagement
 
         internal static void Reset()
         {
+            sceneLoaded = null;
+            sceneUnloaded = null;
+            activeSceneChanged = null;
             names.Clear();
             loaded.Clear();
             pending.Clear();

@@ -34,6 +34,7 @@ namespace UnityEngine
             deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
             frameCount = 0;
             timeScale = 1f;
+            fixedDeltaTime = 0.02f;
         }
     }
 }
