@@ -25,6 +25,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
             EngineLoop.Reset();
             PlayFab.PlayFabStandIn.Reset();
+            UnityEngine.Purchasing.StandardPurchasingModule.TestPaysNextPurchase = false;
             ResetGameStatics();
         }
 
