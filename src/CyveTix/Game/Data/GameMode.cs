@@ -25,15 +25,7 @@ namespace CyveTix.Game.Data
 
 		public bool HasKey(string key)
 		{
-			foreach (var pair in Keys)
-			{
-				if (pair.Key == key)
-				{
-					return true;
-				}
-			}
-
-			return false;
+			return KeyValuePair.Find(Keys, key) != null;
 		}
 
 		/// <summary>
@@ -43,15 +35,8 @@ namespace CyveTix.Game.Data
 		{
 			get
 			{
-				foreach (var pair in Keys)
-				{
-					if (pair.Key == key)
-					{
-						return pair.Value;
-					}
-				}
-
-				return string.Empty;
+				var pair = KeyValuePair.Find(Keys, key);
+				return pair != null ? pair.Value : string.Empty;
 			}
 		}
 

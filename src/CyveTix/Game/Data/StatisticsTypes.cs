@@ -1,5 +1,6 @@
 // Statistics types of the game catalogue: the timeframe slots of a StatisticsValue and the serializable key/value pair (written from their callers).
 using System;
+using System.Collections.Generic;
 
 namespace CyveTix.Game.Data
 {
@@ -23,5 +24,21 @@ namespace CyveTix.Game.Data
 	{
 		public string Key = string.Empty;
 		public string Value = string.Empty;
+
+		/// <summary>
+		/// The first pair of the list with the key, or null.
+		/// </summary>
+		public static KeyValuePair Find(List<KeyValuePair> keys, string key)
+		{
+			foreach (var pair in keys)
+			{
+				if (pair.Key == key)
+				{
+					return pair;
+				}
+			}
+
+			return null;
+		}
 	}
 }
