@@ -20,23 +20,7 @@ namespace GameHost
                 handedOverTo = scene.name;
             };
 
-            // The objects of the launch scene that stay for the whole run.
-            new GameObject("GameSettings", typeof(GameSettings));
-            new GameObject("GameCamera", typeof(GameCamera));
-            // The networks and the listener come before the Mediator, whose Awake looks for them.
-            new GameObject("AdMediator", typeof(AdMediator.HouseAdMediator), typeof(AdMediator.GoogleAdMediator),
-                typeof(GameAdListener), typeof(AdMediator.Mediator));
-            // The services come before the ServiceManager, whose Awake initialises them.
-            new GameObject("ServiceManager", typeof(EldeTo.Services.LocalUserService), typeof(EldeTo.Services.PlayFabService),
-                typeof(EldeTo.Services.UnityIAPService), typeof(EldeTo.Services.LocalGamerService),
-                typeof(EldeTo.Services.SocialGameService), typeof(EldeTo.ServiceManager), typeof(EldeTo.LoginController2));
-            new GameObject("GameRateBox", typeof(GameRateLibrary.GameRateBox));
-            new GameObject("EconomySetup", typeof(EconomySetup));
-            EldeTo.Cloud.CloudKeyStoreListener.Create();
-
-            // The launch screen: it fades in and hands over once the themes are ready.
-            var screen = new GameObject("LaunchScreen", typeof(RectTransform), typeof(CanvasGroup));
-            screen.AddComponent<launchMenu>().mainScene = "mainScene2";
+            CreateLaunchScene();
 
             for (float time = 0f; handedOverTo == null && time < MaxSeconds; time += FrameTime)
             {
@@ -49,6 +33,33 @@ namespace GameHost
                 return 1;
             }
             return 0;
+        }
+
+        // The objects of the launch scene: those that stay for the whole run, and the launch screen.
+        public static void CreateLaunchScene()
+        {
+            new GameObject("GameSettings", typeof(GameSettings));
+            new GameObject("GameCamera", typeof(GameCamera));
+            // The networks and the listener come before the Mediator, whose Awake looks for them.
+            new GameObject("AdMediator", typeof(AdMediator.HouseAdMediator), typeof(AdMediator.GoogleAdMediator),
+                typeof(GameAdListener), typeof(AdMediator.Mediator));
+            CreateServices();
+            new GameObject("GameRateBox", typeof(GameRateLibrary.GameRateBox));
+            new GameObject("EconomySetup", typeof(EconomySetup));
+            EldeTo.Cloud.CloudKeyStoreListener.Create();
+
+            // The launch screen: it fades in and hands over once the themes are ready.
+            var screen = new GameObject("LaunchScreen", typeof(RectTransform), typeof(CanvasGroup));
+            screen.AddComponent<launchMenu>().mainScene = "mainScene2";
+        }
+
+        // The services object: the services come before the ServiceManager, whose Awake initialises them.
+        public static GameObject CreateServices()
+        {
+            return new GameObject("ServiceManager", typeof(EldeTo.Services.LocalUserService), typeof(EldeTo.Services.PlayFabService),
+                typeof(EldeTo.Services.UnityIAPService), typeof(EldeTo.Services.LocalGamerService),
+                typeof(EldeTo.Services.SocialGameService), typeof(EldeTo.News.GameNews), typeof(EldeTo.ServiceManager),
+                typeof(EldeTo.LoginController2));
         }
     }
 }

@@ -155,10 +155,30 @@ namespace Game.Tests
             EngineLoop.Run(1f, Step);
             Assert.Null(Find<GameRateBoxDialog>());
             Assert.Equal("market://details?id=com.example.game", Application.openedURLs.Last());
+            Assert.Equal(DateTime.Now.AddDays(365).ToString("yyyy-MM-dd"), PlayerPrefs.GetString("GameRateBoxDate"));
 
             EngineLoop.Pause(false);
             EngineLoop.Pause(true);
             Assert.Null(Find<GameRateBoxDialog>());
+        }
+
+        [Fact]
+        public void RateBox_No_AsksAgainInAYear_AndLater_AfterHowOftenDays()
+        {
+            new GameObject("GameRateBox", typeof(GameRateBox));
+            EngineLoop.Frame(Step);
+            GameRateSettings settings = GameRateSettings.Settings;
+            foreach (var (button, days) in new[] { ("No", 365), ("Later", settings.HowOftenDays - settings.HowManyDays) })
+            {
+                GameRateBox.Instance.ShowRateBox(true);
+                var dialog = Find<GameRateBoxDialog>();
+                EngineLoop.Frame(Step);
+                Click(dialog, button);
+                EngineLoop.Run(1f, Step);
+                Assert.Null(Find<GameRateBoxDialog>());
+                Assert.Equal(DateTime.Now.AddDays(days).ToString("yyyy-MM-dd"), PlayerPrefs.GetString("GameRateBoxDate"));
+            }
+            Assert.Empty(Application.openedURLs);
         }
     }
 }

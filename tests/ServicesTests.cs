@@ -41,10 +41,7 @@ namespace Game.Tests
         // The services object of the launch scene: the services, the manager that starts them, the login controller.
         static LoginController2 StartServices(LoginController2.LoginGamerService gamer = LoginController2.LoginGamerService.LocalGamerService)
         {
-            var go = new GameObject("Services", typeof(LocalUserService), typeof(LocalGamerService), typeof(SocialGameService),
-                typeof(PlayFabService), typeof(GameNews), typeof(ServiceManager), typeof(LoginController2));
-            var login = go.GetComponent<LoginController2>();
-            login.LoginScene = SceneManager.GetActiveScene().name;
+            var login = GameHost.Program.CreateServices().GetComponent<LoginController2>();
             login.SelectedGamerService = gamer;
             return login;
         }

@@ -136,7 +136,7 @@ namespace Game.Tests
         // The objects of the news scene: its page, and its UIScene whose back key closes the page (as the editor wires it).
         static NewsPage NewsScene()
         {
-            new GameObject("GameNews").AddComponent<EldeTo.News.GameNews>();
+            GameHost.Program.CreateServices();
             var root = new GameObject("NewsScene", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup));
             root.SetActive(false);
             NewsPage page = root.AddComponent<NewsPage>();

@@ -6,8 +6,7 @@ using UnityEngine.UI;
 namespace GameRateLibrary
 {
     /// <summary>
-    /// Index 1 is returned by the No button and 2 by Remind later, in the order wired up in
-    /// Initialize.
+    /// Index 1 is returned by Remind later and 2 by the No button, as GameRateBox reads them.
     /// </summary>
     public class GameRateBoxDialog : UIModalDialog
     {
@@ -47,7 +46,7 @@ namespace GameRateLibrary
         }
 
         private void OnYesButtonSelected() => SendResponse(0);
-        private void OnRemindLaterButtonSelected() => SendResponse(2);
-        private void OnNoButtonSelected() => SendResponse(1);
+        private void OnRemindLaterButtonSelected() => SendResponse(1);
+        private void OnNoButtonSelected() => SendResponse(2);
     }
 }
