@@ -113,19 +113,21 @@ namespace Game.Tests
             var buttonPrefab = template.AddComponent<LanguageButton>();
             buttonPrefab.selectionImage = selection.GetComponent<Image>();
             buttonPrefab.textTitle = title.GetComponent<TextMeshProUGUI>();
-            var panel = new GameObject("LanguagePanel", typeof(RectTransform)).AddComponent<LanguagePanel>();
+            var panel = new GameObject("LanguagePanel", typeof(RectTransform), typeof(VerticalLayoutGroup)).AddComponent<LanguagePanel>();
             panel.buttonPrefab = buttonPrefab;
             panel.content = panel.transform;
             EngineLoop.Frame(Step);
 
             Assert.Equal(LocalizationManager.GetAllLanguages(), panel.buttons.Select(b => b.Language).ToList());
-            LanguageButton chosen = panel.buttons.Last();
             Assert.Equal(new[] { LocalizationManager.CurrentLanguage }, panel.buttons.Where(b => b.Selected).Select(b => b.Language));
+            LanguageButton chosen = panel.buttons.First(b => !b.Selected);
+            string cancel = ScriptLocalization.CANCEL;
             chosen.GetComponent<Button>().onClick.AddListener(chosen.Select);
             PointerInput.Click(chosen.gameObject);
             Assert.Equal(new[] { chosen }, panel.buttons.Where(b => b.Selected));
             Assert.Equal(chosen.Language, LocalizationManager.CurrentLanguage);
             Assert.Equal(chosen.Code, LocalizationManager.CurrentLanguageCode);
+            Assert.NotEqual(cancel, ScriptLocalization.CANCEL);
 
             Press(panel.Continue);
             Assert.Equal("mainScene2", NextScene());
@@ -137,6 +139,12 @@ namespace Game.Tests
             Launch();
             Assert.Equal("mainScene2", NextScene());
             Assert.Equal(chosen.Language, LocalizationManager.CurrentLanguage);
+
+            // The help text is the one of the chosen language.
+            Press(MainMenu().HelpInfo);
+            Assert.Equal(ScriptLocalization.GAME_INFO, Object.FindObjectOfType<RulesDialog>().textTitle.text);
+            Assert.Contains(Resources.Load<TextAsset>("VersionInfo_GooglePlay_" + chosen.Code).text.Split('\n')[1],
+                Object.FindObjectOfType<RulesDialog>().GetComponentsInChildren<UIText>().Select(t => t.text));
         }
 
         [Fact]
@@ -238,16 +246,24 @@ namespace Game.Tests
         [Fact]
         public void FirstMainMenu_ListsTheSolitaireGames_AndResumesASavedChallenge()
         {
-            var menu = new GameObject("MainMenu", typeof(RectTransform)).AddComponent<MainScene>();
-            menu.premiumButton = new GameObject("Premium", typeof(RectTransform));
-            menu.removeAdsButton = new GameObject("RemoveAds", typeof(RectTransform));
-            Press(menu.SelectPlay);
+            MainScene Menu()
+            {
+                var menu = new GameObject("MainMenu", typeof(RectTransform)).AddComponent<MainScene>();
+                menu.premiumButton = new GameObject("Premium", typeof(RectTransform));
+                menu.removeAdsButton = new GameObject("RemoveAds", typeof(RectTransform));
+                return menu;
+            }
+            Press(Menu().SelectPlay);
             var games = CyveTix.Game.Data.GameSystem.GetGamesWithType("Solitaire").Select(g => g.Name).ToList();
             Assert.Equal(games.Concat(new[] { "CANCEL", "MORE GAMES", "RATE" }), Labels<ChooseDialog>());
             Choose<ChooseDialog>("CANCEL");
+            // A game without a scene of its own starts in its first mode.
+            Press(Menu().SelectPlay);
+            Choose<ChooseDialog>("Klondike");
+            Assert.Equal("CGS_Klondike_Draw1", NextScene());
 
             File.WriteAllText(Path.Combine(dataPath, GameStateManager.ChallengeGameFilename), "{\"GameId\":\"Klondike_Draw3\"}\n");
-            Press(menu.SelectDailyChallenge);
+            Press(Menu().SelectDailyChallenge);
             Choose<ChooseBox>(ScriptLocalization.RESUME_CHALLENGE);
             Assert.Equal("CGS_Klondike_Draw3", NextScene());
             Assert.True(GameManager.IsChallengeMode);

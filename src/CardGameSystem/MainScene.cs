@@ -124,7 +124,7 @@ namespace CardGameSystem
                       {
                           GameManager.AutoPlay = false;
                           GameManager.IsChallengeMode = false;
-                          UIScene.LoadScene(gameList[index]["Scene"]);
+                          UIScene.LoadScene(gameList[index].HasKey("Scene") ? gameList[index]["Scene"] : gameList[index].Modes[0]["Scene"]);
                       }
 
                       if (index >= gameList.Count)
