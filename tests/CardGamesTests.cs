@@ -345,9 +345,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ClockTakesTheSameSetsAndIsRefusedOnceTheTrialIsUsed()
+        public void ClockTakesTheSameSets_OffersANewGameWithNoSetLeft_AndIsRefusedOnceTheTrialIsUsed()
         {
-            var clock = Clock();
+            Clock();
             Deal();
             Assert.All(Enumerable.Range(1, 13), i => Assert.Equal(4, decks["DeckK" + i].Count));
             Lay("DeckA", "DeckK1: S2", "DeckK2: H4", "DeckK3: D9", "DeckK4: C10");
@@ -357,7 +357,9 @@ namespace Game.Tests
             Assert.Equal(51, decks["DeckA"].Count);
             Assert.Equal("C10", Cards("DeckK4"));
 
-            clock.HomeButton();
+            Assert.Equal(ScriptLocalization.NOT_ANY_MOVES, BoxTitle());
+            Choose(0);
+            Assert.Equal(ScriptLocalization.TRIAL_ENDED, BoxTitle());
             Choose(0);
             Assert.Equal("CGS_MainScene", SceneManager.GetActiveScene().name);
             decks.Clear();
@@ -365,8 +367,67 @@ namespace Game.Tests
             Assert.Equal(ScriptLocalization.TRIAL_ENDED, BoxTitle());
             Assert.Equal(GameState.None, game.GameState);
             Assert.Equal(0, decks["DeckP"].Count);
-            Choose(0);
-            Assert.Equal("CGS_MainScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void ClockIsWonWhenAllCardsAreCollected_ShowsTheTimeAndScore_AndReportsTheGame()
+        {
+            var clock = Clock();
+            Deal();
+            clock.HomeButton();
+            Choose(1);
+            var played = GameSystem.GetModeWithId("Clock").GetStatisticsValueData("Mode_DealsPlayed");
+            double before = played.GetDoubleValue();
+            Lay("DeckA", "DeckK1: S2", "DeckK2: H4", "DeckK3: D9");
+            foreach (string card in new[] { "S2", "D9", "H4" })
+                Tap(Get(card));
+            Settle(GameState.Solved);
+            Assert.Equal(52, decks["DeckA"].Count);
+            // The clock stops with the game: the score no longer runs down (shown a frame before it stops).
+            int score = GameStateManager.Instance.Scores;
+            Frames(1f);
+            Assert.Equal(score, GameStateManager.Instance.Scores);
+            Assert.InRange(int.Parse(Close(Object.FindObjectOfType<SudokuResultDialog>()).Split(' ')[1]), Math.Max(score, 1), Math.Min(score + 10, 9999));
+            Assert.Equal(before + 1, played.GetDoubleValue());
+            Assert.Equal(ScriptLocalization.TRIAL_ENDED, BoxTitle());
+        }
+
+        [Fact]
+        public void PyramidDealsTheChallengeOfTheDay_AndSameDealLaysOutTheSameCardsAgain()
+        {
+            string Table() => string.Join(" ", Enumerable.Range(1, 28).Select(i => Cards("DeckK" + i))) + " " + Cards("DeckP");
+            GameManager.IsChallengeMode = true;
+            try
+            {
+                GameManager.ChallengeSeed = GameUtil.DateTimeToSeed(new DateTime(2020, 2, 10));
+                var pyramid = Pyramid();
+                Deal();
+                Assert.True(GameStateManager.Instance.Challenge);
+                string day = Table();
+                pyramid.SetupNewGame();
+                Deal();
+                Assert.Equal(day, Table());
+                GameManager.ChallengeSeed = GameUtil.DateTimeToSeed(new DateTime(2020, 2, 11));
+                pyramid.SetupNewGame();
+                Deal();
+                Assert.NotEqual(day, Table());
+
+                GameManager.IsChallengeMode = false;
+                pyramid.SetupNewGame();
+                Deal();
+                Assert.False(GameStateManager.Instance.Challenge);
+                string deal = Table();
+                pyramid.PauseGame();                            // as the home button and the back key do
+                Assert.Equal(ScriptLocalization.GAME_PAUSED, BoxTitle());
+                Choose(2);                                      // SAME DEAL, then OK
+                Choose(0);
+                Settle();
+                Assert.Equal(deal, Table());
+            }
+            finally
+            {
+                GameManager.IsChallengeMode = false;
+            }
         }
 
         [Fact]

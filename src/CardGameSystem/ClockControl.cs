@@ -151,6 +151,65 @@ namespace CardGameSystem
             return string.Format("{0:D2}:{1:D2}", time.Minutes, time.Seconds);
         }
 
+        // End of game check, called from ClockManager.CheckGameState once a change has settled: all
+        // 52 cards collected win the game; a table with no set left offers a new game.
+        public void UpdateState()
+        {
+            if (TaskManager.Instance.IsBusy || state != State.Select) return;
+
+            if (CollectionDeck.Count == 52)
+            {
+                SoundPlayer.PlaySound("fanfar", 1.0f);
+                ClockManager.Instance.StopGame();
+
+                CardGameSystem.UI.GameTimeClock.Instance.SetTime(GameStateManager.Instance.GameTime, true);
+                GameStateScore.Instance.SetScore(GameStateManager.Instance.Scores, true);
+
+                SudokuResultDialog.Show(
+                    I2.Loc.ScriptLocalization.RESULT, I2.Loc.ScriptLocalization.TIME, TimeToString(GameStateManager.Instance.GameTime),
+                    I2.Loc.ScriptLocalization.SCORE, GameStateManager.Instance.Scores.ToString("00000"),
+                    (result) => { ReportResult(); RestartGame(); });
+            }
+            else if (!IsPossibleMoves())
+            {
+                var oldWidth = ChooseBox.Width;
+                ChooseBox.Width = 500;
+                ChooseBox.Show(I2.Loc.ScriptLocalization.NOT_ANY_MOVES, new[] { I2.Loc.ScriptLocalization.OK }, (index) =>
+                {
+                    ChooseBox.Width = oldWidth;
+                    RestartGame();
+                });
+            }
+        }
+
+        // True while the top cards of the piles hold a set: four tens or court cards of one rank,
+        // or cards below ten that sum to 15.
+        bool IsPossibleMoves()
+        {
+            var rank = new int[14];
+            var values = new List<int>();
+            foreach (var deck in DeckManager.GetDecks())
+            {
+                Card card = deck.name.StartsWith("DeckK") ? deck.TopCard() : null;
+                if (card != null)
+                {
+                    rank[card.Rank]++;
+                    if (card.Rank < 10) values.Add(card.Rank);
+                }
+            }
+            return rank[10] == 4 || rank[11] == 4 || rank[12] == 4 || rank[13] == 4 || HasSum(values, 15, 0);
+        }
+
+        // True when some of the values from index on add up to sum.
+        bool HasSum(List<int> values, int sum, int index)
+        {
+            for (int i = index; i < values.Count; i++)
+            {
+                if (values[i] == sum || (values[i] < sum && HasSum(values, sum - values[i], i + 1))) return true;
+            }
+            return false;
+        }
+
         // Called when a task is over.
         private void TaskManager_TaskEnded(Task task)
 		{

@@ -154,6 +154,7 @@ namespace CardGameSystem
 		{
 			if (HasGameStateChanges)
 			{
+				ClockControl.Instance.UpdateState();
 				HasGameStateChanges = false;
 			}
 		}

@@ -20,7 +20,7 @@ namespace CardGameSystem
     public class PyramidManager : CardGameSetup
     {
         public static PyramidManager Instance { get; private set; }
-        public static bool IsChallengeMode { get; set; }
+        public static bool IsChallengeMode { get { return GameManager.IsChallengeMode; } set { GameManager.IsChallengeMode = value; } }
         #region Visual Properties
 
         [Header("Visual Properties")]
@@ -119,8 +119,8 @@ namespace CardGameSystem
         }
 
         /// <summary>
-        /// Prepares a fresh deck and waits in WaitDeal without dealing; RestartGame does the same
-        /// steps and then deals at once.
+        /// Prepares a fresh deck (the day's deal in challenge mode) and waits in WaitDeal without
+        /// dealing; RestartGame deals the current deal again at once.
         /// </summary>
         public void SetupNewGame()
         {
@@ -128,17 +128,20 @@ namespace CardGameSystem
             ResetState();
             DeckManager.DestroyCards();
             TaskManager.Instance.Reset();
-            Dealer.Instance.FillDeck();
+            GameStateManager.Instance.Challenge = IsChallengeMode;
+            Dealer.Instance.FillDeck(IsChallengeMode ? GameManager.ChallengeSeed : -1);
             GameState = GameState.WaitDeal;
         }
 
         public void RestartGame()
         {
+            // Read before ResetState, which clears the seed of the current deal.
+            int seed = GameStateManager.Instance.Seed;
             PyramidControl.Instance.RestartGame();
             ResetState();
             DeckManager.DestroyCards();
             TaskManager.Instance.Reset();
-            Dealer.Instance.FillDeck();
+            Dealer.Instance.FillDeck(seed);
             GameState = GameState.WaitDeal;
             Dealer.Instance.DealCards();
         }
