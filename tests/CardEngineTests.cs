@@ -401,10 +401,10 @@ namespace Game.Tests
             return top != null ? At(top) : ToScreen(deck.transform.position);
         }
 
-        // Presses a dialog button (through its click event: the dialog prefabs lay their buttons over each other).
+        // Taps a dialog button at its place on screen.
         void Press(Component button)
         {
-            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            PointerInput.Click(button.gameObject);
             Frames(0.5f);
         }
 

@@ -254,15 +254,14 @@ namespace Game.Tests
         static void Choose(int index)
         {
             Frames(0.5f);
-            Object.FindObjectsOfType<ChooseBoxButton>().OrderBy(b => b.transform.GetSiblingIndex()).ElementAt(index)
-                .GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            PointerInput.Click(Object.FindObjectsOfType<ChooseBoxButton>().OrderBy(b => b.transform.GetSiblingIndex()).ElementAt(index).gameObject);
             Frames(1f);
         }
 
         static string Close(SudokuResultDialog result)
         {
             string values = result.textLValue.text + " " + result.textRValue.text;
-            result.transform.Find("OK").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            PointerInput.Click(result.transform.Find("OK").gameObject);
             Frames(1f);
             return values;
         }

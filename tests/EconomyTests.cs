@@ -276,6 +276,9 @@ namespace Game.Tests
             PurchaseDialog.Show(new[] { "RM" }, new[] { "Coins" }, a => answer = a);
             PurchaseDialog dialog = Object.FindObjectOfType<PurchaseDialog>();
             Assert.Equal(new[] { "Coins100" }, dialog.GetComponentsInChildren<PurchasePanelItem>().Select(r => r.title.text));
+            StandardPurchasingModule.TestPaysNextPurchase = true;
+            PointerInput.Click(dialog.GetComponentInChildren<PurchasePanelItem>().buyButton.gameObject);
+            Assert.Equal(100, EconomyService.GetCurrency("CO"));
 
             PointerInput.Click(dialog.transform.Find("Close").gameObject);
             EngineLoop.Run(1f, Step);

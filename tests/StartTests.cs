@@ -87,7 +87,7 @@ namespace Game.Tests
             T dialog = Object.FindObjectOfType<T>();
             Assert.NotNull(dialog);
             Button button = dialog.GetComponentsInChildren<Button>().First(b => Label(b) == label);
-            ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            PointerInput.Click(button.gameObject);
             RunUntil(() => dialog == null, 2f);
         }
 
@@ -244,14 +244,23 @@ namespace Game.Tests
             Press(menu.SelectPlay);
             var games = CyveTix.Game.Data.GameSystem.GetGamesWithType("Solitaire").Select(g => g.Name).ToList();
             Assert.Equal(games.Concat(new[] { "CANCEL", "MORE GAMES", "RATE" }), Labels<ChooseDialog>());
-            Choose<ChooseDialog>("CANCEL");
+            // The back key answers as CANCEL: the dialog goes, and nothing starts or opens.
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(RunUntil(() => Object.FindObjectOfType<ChooseDialog>() == null, 2f));
+            Assert.Empty(scenes);
+            Assert.Empty(Application.openedURLs);
 
             File.WriteAllText(Path.Combine(dataPath, GameStateManager.ChallengeGameFilename), "{\"GameId\":\"Klondike_Draw3\"}\n");
             Press(menu.SelectDailyChallenge);
             Choose<ChooseBox>(ScriptLocalization.RESUME_CHALLENGE);
             Assert.Equal("CGS_Klondike_Draw3", NextScene());
             Assert.True(GameManager.IsChallengeMode);
-            GameManager.IsChallengeMode = false;
+
+            // A tap on a game starts a game (not a challenge).
+            Press(menu.SelectPlay);
+            Choose<ChooseDialog>(games[1]);
+            NextScene();
+            Assert.False(GameManager.IsChallengeMode);
         }
 
         static SelectGamePanel SelectMenu(params string[] games)

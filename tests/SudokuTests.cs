@@ -92,10 +92,9 @@ namespace Game.Tests
 
         static void Choose(int index)
         {
-            // The click goes to the button itself: the stand-in's layout lets the box's rows overlap.
             ChooseBox box = Object.FindObjectOfType<ChooseBox>();
-            GameObject button = box.GetComponentsInChildren<Button>()[index].gameObject;
-            ExecuteEvents.Execute(button, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            EngineLoop.Frame(Step);
+            PointerInput.Click(box.GetComponentsInChildren<Button>()[index].gameObject);
             for (int i = 0; i < 60 && box != null; i++)
                 EngineLoop.Frame(Step);
             Assert.True(box == null);
