@@ -87,7 +87,7 @@ namespace Game.Tests
             T dialog = Object.FindObjectOfType<T>();
             Assert.NotNull(dialog);
             Button button = dialog.GetComponentsInChildren<Button>().First(b => Label(b) == label);
-            ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            PointerInput.Click(button.gameObject);
             RunUntil(() => dialog == null, 2f);
         }
 
@@ -256,18 +256,23 @@ namespace Game.Tests
             Press(Menu().SelectPlay);
             var games = CyveTix.Game.Data.GameSystem.GetGamesWithType("Solitaire").Select(g => g.Name).ToList();
             Assert.Equal(games.Concat(new[] { "CANCEL", "MORE GAMES", "RATE" }), Labels<ChooseDialog>());
-            Choose<ChooseDialog>("CANCEL");
-            // A game without a scene of its own starts in its first mode.
-            Press(Menu().SelectPlay);
-            Choose<ChooseDialog>("Klondike");
-            Assert.Equal("CGS_Klondike_Draw1", NextScene());
+            // The back key answers as CANCEL: the dialog goes, and nothing starts or opens.
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(RunUntil(() => Object.FindObjectOfType<ChooseDialog>() == null, 2f));
+            Assert.Empty(scenes);
+            Assert.Empty(Application.openedURLs);
 
             File.WriteAllText(Path.Combine(dataPath, GameStateManager.ChallengeGameFilename), "{\"GameId\":\"Klondike_Draw3\"}\n");
             Press(Menu().SelectDailyChallenge);
             Choose<ChooseBox>(ScriptLocalization.RESUME_CHALLENGE);
             Assert.Equal("CGS_Klondike_Draw3", NextScene());
             Assert.True(GameManager.IsChallengeMode);
-            GameManager.IsChallengeMode = false;
+
+            // A tap on a game starts it, not a challenge; a game without a scene of its own in its first mode.
+            Press(Menu().SelectPlay);
+            Choose<ChooseDialog>("Klondike");
+            Assert.Equal("CGS_Klondike_Draw1", NextScene());
+            Assert.False(GameManager.IsChallengeMode);
         }
 
         static SelectGamePanel SelectMenu(params string[] games)
