@@ -37,7 +37,7 @@ namespace CardGameSystem
         {
             get
             {
-                // Busy only while the last queued playlist entry is exactly "W".
+                // Busy only while the last queued playlist entry is a wait ("[W]...").
                 return playlist.Count > 0 && playlist[playlist.Count - 1].StartsWith ( "[W]" );
             }
         }
@@ -329,7 +329,7 @@ namespace CardGameSystem
                             string command = commands[commandIndex++];
                             Debug.Log ( "Add command: " + command );
                             playlist.Add ( command );
-                            // Stored waits start with "[W]", not "W".
+                            // Queuing stops after a wait ("[W]...").
                             if ( command.StartsWith ( "[W]" ) )
                             {
                                 break;

@@ -197,7 +197,7 @@ namespace CardGameSystem
         }
 
         /// <summary>
-        /// Uses the stored state, not the angle, so the in-between OpenNorm and Closing states are
+        /// Uses the stored state, not the angle, so the in-between Opening and Closing states are
         /// covered too.
         /// </summary>
         public void UpdateScale()

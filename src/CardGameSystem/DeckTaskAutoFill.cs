@@ -64,7 +64,7 @@ namespace CardGameSystem {
                                 switch (cardRule.State) {
                                     // The card is turned with the Right direction during the move
                                     // when its face state conflicts with the target's
-                                    // CardRuleTurnState.
+                                    // DeckTaskTopCardTurn state.
                                     case DeckTaskTopCardTurn.TurnState.NeedClosed:
                                         if (topCard.State == CardTurnState.Open) {
                                             direction = CardTurnDirection.Right;

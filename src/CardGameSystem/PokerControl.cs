@@ -171,7 +171,7 @@ namespace CardGameSystem
             task.Setup(card, sourceDeck, targetDeck);
             task.AddUndo(false);
             TaskManager.Instance.AddTask(task);
-            // Unknown means move without flipping. Any other direction queues a turn that shares
+            // None means move without flipping. Any other direction queues a turn that shares
             // the move's wait and duration so the flip runs during the flight.
             if (direction != CardTurnDirection.None)
             {

@@ -551,7 +551,7 @@ namespace EldeTo.Economy
 				if (item != null)
 				{
 					PriceTag priceInfo = item.GetPriceInfo(currency);
-					// Only amount prices go to the cloud. Other price types are granted locally,
+					// Only normal (amount) prices go to the cloud. Time prices are granted locally,
 					// with priceInfo.Time read as seconds of access.
 					if (priceInfo.PriceType == PriceType.Normal)
 					{
