@@ -197,17 +197,7 @@ namespace CardGameSystem
                     if (card.Rank < 10) values.Add(card.Rank);
                 }
             }
-            return rank[10] == 4 || rank[11] == 4 || rank[12] == 4 || rank[13] == 4 || HasSum(values, 15, 0);
-        }
-
-        // True when some of the values from index on add up to sum.
-        bool HasSum(List<int> values, int sum, int index)
-        {
-            for (int i = index; i < values.Count; i++)
-            {
-                if (values[i] == sum || (values[i] < sum && HasSum(values, sum - values[i], i + 1))) return true;
-            }
-            return false;
+            return rank[10] == 4 || rank[11] == 4 || rank[12] == 4 || rank[13] == 4 || FifteensControl.findSum(values, 15).Count > 0;
         }
 
         // Called when a task is over.

@@ -203,7 +203,7 @@ namespace CardGameSystem {
                 /// branch stops as soon as the remainder would go below zero. For [7, 3, 5, 8] and
                 /// 15 it tries 7+3 and 7+3+5, then finds 7+8 and returns [7, 8].
                 /// </summary>
-                System.Collections.Generic.List<int> findSum(System.Collections.Generic.List<int> numbers, int target, int index = 0)
+                internal static System.Collections.Generic.List<int> findSum(System.Collections.Generic.List<int> numbers, int target, int index = 0)
                 {
                     for (int i = index; i < numbers.Count; i++)
                     {
