@@ -430,6 +430,63 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PyramidContinuedLaterOpensTheSavedGameAgain_AndTheSavedChallengeInChallengeMode()
+        {
+            string Table() => string.Join(" ", Enumerable.Range(1, 28).Select(i => Cards("DeckK" + i))) + " " + Cards("DeckP") + " / " + Cards("DeckA");
+            var pyramid = Pyramid();
+            Deal();
+            // Takes a king or a pair of 13 from the free cards, turning the pack until one shows.
+            for (Card[] taken = null; taken == null; Settle())
+            {
+                var free = Enumerable.Range(22, 7).Select(i => decks["DeckK" + i].TopCard()).Append(decks["DeckW"].TopCard()).Where(c => c != null).ToList();
+                taken = free.Where(c => c.Rank == 13).Select(c => new[] { c }).Concat(from a in free from b in free where a.Rank + b.Rank == 13 select new[] { a, b }).FirstOrDefault();
+                foreach (Card card in taken ?? new[] { decks["DeckP"].TopCard() })
+                    Tap(card);
+            }
+            Assert.NotEqual(0, decks["DeckA"].Count);
+            string table = Table();
+            pyramid.PauseGame();                                // as the home button and the back key do
+            Choose(3);                                          // CONTINUE LATER
+            Frames(3f);
+            Assert.True(GameStateManager.Instance.HasSavedGame("Pyramid"));
+            decks.Clear();
+            Pyramid();
+            Assert.Equal(GameState.Play, game.GameState);
+            Assert.Equal(table, Table());
+            Assert.False(GameStateManager.Instance.HasSavedGame("Pyramid"));
+            SceneManager.LoadScene("SelectGame");
+            Frames(0.1f);
+
+            GameManager.IsChallengeMode = true;
+            try
+            {
+                GameManager.ChallengeSeed = GameUtil.DateTimeToSeed(new DateTime(2020, 2, 10));
+                decks.Clear();
+                pyramid = Pyramid();
+                Deal();
+                table = Table();
+                pyramid.PauseGame();
+                Assert.Equal(ScriptLocalization.DAILY_CHALLENGE, BoxTitle());
+                Choose(1);                                      // CONTINUE LATER
+                Frames(3f);
+                Assert.Equal("CGS_DailyChallenge", SceneManager.GetActiveScene().name);
+                // The calendar's resume, after a new start of the app.
+                GameManager.IsChallengeMode = true;
+                GameManager.ChallengeSeed = 0;
+                decks.Clear();
+                Pyramid();
+                Assert.Equal(GameState.Play, game.GameState);
+                Assert.Equal(table, Table());
+                Assert.True(GameStateManager.Instance.Challenge);
+                Assert.False(GameStateManager.Instance.HasSavedChallengeGame());
+            }
+            finally
+            {
+                GameManager.IsChallengeMode = false;
+            }
+        }
+
+        [Fact]
         public void SpeedTestCollectsEachSuitAceToTenAndReportsTheTime()
         {
             SpeedTest();

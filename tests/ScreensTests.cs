@@ -219,11 +219,16 @@ namespace Game.Tests
         public void Statistics_ShowTheSelectedGamesModes_AndAreClearedAndSaved()
         {
             new GameObject("GameSettings", typeof(GameSettings));
+            // The start's services object, its login question answered with play (a local profile).
+            var login = GameHost.Program.CreateServices().GetComponent<LoginController2>();
+            Frames(4f);
+            Click(Object.FindObjectOfType<EldeTo.Login.PFLoginOrPlay>().buttons[0]);
             GameStatisticsManager.Instance.SetWin(0, TimeSpan.FromSeconds(100), 500, 80, 2);
             GameStatisticsManager.Instance.SetLost(0, TimeSpan.FromSeconds(30));
 
             StatisticsPanel panel = Scene<StatisticsPanel>();
             Frames(0.5f);
+            Assert.Equal(login.Profile.Name, panel.textUserName.text);
             Assert.Equal(GameStatisticViewMenu.ViewMenu.ViewData.Length, panel.buttonsPanel.childCount);
             Assert.Equal("Klondike", panel.textGameName.text);
             Assert.Equal(new[] { "Draw 1", "Draw 3" }, panel.contentPanel.GetComponentsInChildren<StatisticTitlePanel>().Select(t => t.Text));

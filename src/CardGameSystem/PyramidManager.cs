@@ -108,14 +108,45 @@ namespace CardGameSystem
         }
 
         /// <summary>
-        /// Runs once: the repeating invoke is cancelled on its first call, before the new deal is
-        /// set up.
+        /// Runs once: the repeating invoke is cancelled on its first call. The saved challenge in
+        /// challenge mode, else the mode's saved game, is loaded; without one a new deal is set up.
         /// </summary>
         void WaitInitializer()
         {
             SetupSizeOfDecks();
             CancelInvoke("WaitInitializer");
-            SetupNewGame();
+            if (IsChallengeMode ? GameStateManager.Instance.HasSavedChallengeGame() : GameStateManager.Instance.HasSavedGame())
+                LoadSavedGame();
+            else
+                SetupNewGame();
+        }
+
+        /// <summary>
+        /// Loads the saved challenge in challenge mode, else the mode's saved game, and deletes it
+        /// once it has loaded, so it resumes only once.
+        /// </summary>
+        void LoadSavedGame()
+        {
+            DeckManager.DestroyCards();
+            DeckManager.CreateDealerCards();
+
+            if (IsChallengeMode ? GameStateManager.Instance.LoadChallengeGame() : GameStateManager.Instance.LoadGame())
+            {
+                if (IsChallengeMode)
+                    GameStateManager.Instance.DeleteSavedChallengeGame(false);
+                else
+                    GameStateManager.Instance.DeleteSaveGame();
+                GameState = GameState.Play;
+            }
+            else
+            {
+                GameState = GameState.Wait;
+                ZalveTia.MessageBox.Show("LOADING ERROR", "Failed to load saved game state for reason: " + GameStateManager.Instance.ErrorMessage + ". We are repared new deal.", new string[] { "OK" },
+                    delegate (int index)
+                    {
+                        GameState = GameState.None;
+                    });
+            }
         }
 
         /// <summary>

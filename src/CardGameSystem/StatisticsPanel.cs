@@ -84,7 +84,7 @@ namespace CardGameSystem {
         void UpdateUserImage() {
 
             if (BaseService<ISocialService>.Current != null && BaseService<ISocialService>.Current.IsLoggedIn) {
-                IUserProfile user = LoginController.Instance.Profile;
+                IUserProfile user = LoginController2.Instance.Profile;
                 if (user != null && userImage != null) {
                     userImage.color = Color.white;
                 }
