@@ -227,6 +227,12 @@ namespace Game.Tests
             return string.Join(" ", decks[deck].CardList.Select(Name));
         }
 
+        // Pyramid's piles from the top, its stock, and the collected cards.
+        string PyramidTable()
+        {
+            return string.Join(" ", Enumerable.Range(1, 28).Select(i => Cards("DeckK" + i))) + " " + Cards("DeckP") + " / " + Cards("DeckA");
+        }
+
         // Lays out a position on the dealt table: "DeckK1: D13 S8" puts those cards open, bottom first, in
         // that pile; every other card goes to the pile named by rest.
         void Lay(string rest, params string[] piles)
@@ -394,7 +400,6 @@ namespace Game.Tests
         [Fact]
         public void PyramidDealsTheChallengeOfTheDay_AndSameDealLaysOutTheSameCardsAgain()
         {
-            string Table() => string.Join(" ", Enumerable.Range(1, 28).Select(i => Cards("DeckK" + i))) + " " + Cards("DeckP");
             GameManager.IsChallengeMode = true;
             try
             {
@@ -402,26 +407,26 @@ namespace Game.Tests
                 var pyramid = Pyramid();
                 Deal();
                 Assert.True(GameStateManager.Instance.Challenge);
-                string day = Table();
+                string day = PyramidTable();
                 pyramid.SetupNewGame();
                 Deal();
-                Assert.Equal(day, Table());
+                Assert.Equal(day, PyramidTable());
                 GameManager.ChallengeSeed = GameUtil.DateTimeToSeed(new DateTime(2020, 2, 11));
                 pyramid.SetupNewGame();
                 Deal();
-                Assert.NotEqual(day, Table());
+                Assert.NotEqual(day, PyramidTable());
 
                 GameManager.IsChallengeMode = false;
                 pyramid.SetupNewGame();
                 Deal();
                 Assert.False(GameStateManager.Instance.Challenge);
-                string deal = Table();
+                string deal = PyramidTable();
                 pyramid.PauseGame();                            // as the home button and the back key do
                 Assert.Equal(ScriptLocalization.GAME_PAUSED, BoxTitle());
                 Choose(2);                                      // SAME DEAL, then OK
                 Choose(0);
                 Settle();
-                Assert.Equal(deal, Table());
+                Assert.Equal(deal, PyramidTable());
             }
             finally
             {
@@ -432,7 +437,6 @@ namespace Game.Tests
         [Fact]
         public void PyramidContinuedLaterOpensTheSavedGameAgain_AndTheSavedChallengeInChallengeMode()
         {
-            string Table() => string.Join(" ", Enumerable.Range(1, 28).Select(i => Cards("DeckK" + i))) + " " + Cards("DeckP") + " / " + Cards("DeckA");
             var pyramid = Pyramid();
             Deal();
             // Takes a king or a pair of 13 from the free cards, turning the pack until one shows.
@@ -444,7 +448,7 @@ namespace Game.Tests
                     Tap(card);
             }
             Assert.NotEqual(0, decks["DeckA"].Count);
-            string table = Table();
+            string table = PyramidTable();
             pyramid.PauseGame();                                // as the home button and the back key do
             Choose(3);                                          // CONTINUE LATER
             Frames(3f);
@@ -452,7 +456,7 @@ namespace Game.Tests
             decks.Clear();
             Pyramid();
             Assert.Equal(GameState.Play, game.GameState);
-            Assert.Equal(table, Table());
+            Assert.Equal(table, PyramidTable());
             Assert.False(GameStateManager.Instance.HasSavedGame("Pyramid"));
             SceneManager.LoadScene("SelectGame");
             Frames(0.1f);
@@ -464,7 +468,7 @@ namespace Game.Tests
                 decks.Clear();
                 pyramid = Pyramid();
                 Deal();
-                table = Table();
+                table = PyramidTable();
                 pyramid.PauseGame();
                 Assert.Equal(ScriptLocalization.DAILY_CHALLENGE, BoxTitle());
                 Choose(1);                                      // CONTINUE LATER
@@ -476,7 +480,7 @@ namespace Game.Tests
                 decks.Clear();
                 Pyramid();
                 Assert.Equal(GameState.Play, game.GameState);
-                Assert.Equal(table, Table());
+                Assert.Equal(table, PyramidTable());
                 Assert.True(GameStateManager.Instance.Challenge);
                 Assert.False(GameStateManager.Instance.HasSavedChallengeGame());
             }
