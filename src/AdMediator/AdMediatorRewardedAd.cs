@@ -27,6 +27,7 @@ namespace AdMediator
 		public event OnAdStarted OnAdStarted;
 
 		private HouseAdData houseAdData;
+		private HouseAdData shownAdData;
 		internal string AdId;
 		internal AdMediatorRewardedAdView AdView;
 
@@ -43,6 +44,7 @@ namespace AdMediator
 		{
 			if(IsLoaded())
 			{
+				shownAdData = houseAdData;
 				AdMediatorRewardedAdView.Show(this);
 			}
 		}
@@ -97,8 +99,8 @@ namespace AdMediator
 			{
 				Mediator.OpenDeveloperPage(houseAdData.adLink.AppUrl);
 			}
-			// After a click the data is dropped, so IsLoaded turns false and FireOnAdRewarded
-			// afterwards would have no data to build the reward from.
+			// After a click the data is dropped, so IsLoaded turns false; FireOnAdRewarded
+			// afterwards builds the reward from the data kept when the ad was shown.
 			houseAdData = null;
 			if(OnAdClicked != null) OnAdClicked(this,AdId);
 		}
@@ -110,9 +112,10 @@ namespace AdMediator
 		
 		public void FireOnAdRewarded()
 		{
-			// The reward type and amount come from the loaded ad data, so this must run before
-			// close or click clears it.
-			if(OnAdRewarded != null) OnAdRewarded.Invoke(this, AdId, new MediatorReward() { Type = houseAdData.RewardType, Amount = houseAdData.RewardAmount } );
+			// The reward type and amount come from the loaded ad data, or from the data kept
+			// at show time once close or click has cleared it.
+			var rewardData = houseAdData ?? shownAdData;
+			if(OnAdRewarded != null) OnAdRewarded.Invoke(this, AdId, new MediatorReward() { Type = rewardData.RewardType, Amount = rewardData.RewardAmount } );
 		}
 		
 		public void FireOnAdStarted()
