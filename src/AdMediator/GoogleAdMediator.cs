@@ -807,6 +807,13 @@ namespace AdMediator
 
                 // The interstitial is dropped after it closes. The next LoadAd, allowed because
                 // the state is Closed, then builds a fresh InterstitialAd with new handlers.
+                InterstitialAd ad = (InterstitialAd)content.AdView;
+                ad.OnAdClosed -= InterstitialAd_OnAdClosed;
+                ad.OnAdFailedToLoad -= InterstitialAd_OnAdFailedToLoad;
+                ad.OnAdLeavingApplication -= InterstitialAd_OnAdLeavingApplication;
+                ad.OnAdLoaded -= InterstitialAd_OnAdLoaded;
+                ad.OnAdOpening -= InterstitialAd_OnAdOpening;
+                ad.Destroy();
                 content.AdView = null;
             }
         }
