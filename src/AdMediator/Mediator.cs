@@ -535,9 +535,9 @@ namespace AdMediator
 
                                         UnityEngine.Analytics.Analytics.CustomEvent("AdShow", parameters);
 
-                                        // Every network that has this ad loaded is told to show
-                                        // it, and the interval is moved forward once for each of
-                                        // them, not just once.
+                                        // The first network, in priority order, that has this ad
+                                        // loaded is told to show it, and the interval is moved
+                                        // forward once.
                                         for (int i = 0, length = mMediators.Count; i < length; i++)
                                         {
                                             if (mMediators[i].IsLoaded(adId))
@@ -558,6 +558,7 @@ namespace AdMediator
 
                                                 state.viewId = viewId;
                                                 mMediators[i].Show(adId, viewId);
+                                                break;
                                             }
                                         }
                                     }
@@ -965,7 +966,7 @@ namespace AdMediator
 
         /// <summary>
         /// The fallback walks down the priority list. A banner at the end of the list just stops
-        /// and loading stays true, so _Load ignores it from then on. A full-screen ad retries from
+        /// and loading is cleared, so a later _Load can try again. A full-screen ad retries from
         /// the top after FailRequestDelay seconds if it autoloads.
         /// </summary>
         public void _AdFailedToLoad(string adId, IAdMediator mediator)
@@ -997,6 +998,7 @@ namespace AdMediator
                             else
                             {
                                 state.current = null;
+                                state.loading = false;
                             }
                         }
                         break;
@@ -1111,7 +1113,7 @@ namespace AdMediator
 
         /// <summary>
         /// Only a change from sleeping to awake does anything. WakeUpAds clears the stored span,
-        /// but ads are not loaded again here.
+        /// and autoload ads are requested again here.
         /// </summary>
         public void UpdateSleepState()
         {
@@ -1121,6 +1123,7 @@ namespace AdMediator
                 if (!isSleeping)
                 {
                     WakeUpAds();
+                    AutoLoadAds();
                 }
             }
         }
