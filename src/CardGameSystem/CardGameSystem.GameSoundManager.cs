@@ -106,15 +106,20 @@ namespace CardGameSystem {
         }
 
         private void GameManager_OnDealEnded() {
+            if (this.audioSource.loop) {
+                this.audioSource.Stop();
+                this.audioSource.loop = false;
+            }
         }
 
 
         private void GameManager_OnDealBegan() {
             var entry = this.FindEntry(GameEvent.DealBegan);
             if (entry != null) {
-                // This only turns looping on and plays no clip. Nothing shown here turns looping
-                // off again.
+                // Loops the deal clip until the deal ends.
+                this.audioSource.clip = entry.Sound;
                 this.audioSource.loop = true;
+                this.audioSource.Play();
             }
         }
 
@@ -133,7 +138,7 @@ namespace CardGameSystem {
 
 
         private void GameManager_OnCardMoveEnded(Card card, int moveIndex, Deck source, Deck target, bool IsUndo) {
-            var entry = this.FindEntry(source, target, GameEvent.CardMoveEnded);
+            var entry = this.FindEntry(source, target, GameEvent.CardMoveEnded, moveIndex);
             if ((entry != null) && (entry.Sound != null)) {
                 // Undo moves play only when the entry accepts undo. Non-undo moves always pass
                 // this check.
@@ -149,7 +154,7 @@ namespace CardGameSystem {
 
 
         private void GameManager_OnCardMoveBegan(Card card, int moveIndex, Deck source, Deck target, bool IsUndo) {
-            var entry = this.FindEntry(source, target, GameEvent.CardMoveBegan);
+            var entry = this.FindEntry(source, target, GameEvent.CardMoveBegan, moveIndex);
             if ((entry != null) && (entry.Sound != null)) {
                 if (((!IsUndo) || ((IsUndo) && (entry.UndoAccepted)))) {
                     if ((entry.CardIndex == -1) || (entry.CardIndex == moveIndex)) {
@@ -327,9 +332,10 @@ namespace CardGameSystem {
 
         /// <summary>
         /// Returns the first entry in list order that passes every filter, so an earlier, broader
-        /// entry hides later, narrower ones for the same event.
+        /// entry hides later, narrower ones for the same event. A move passes its index, and an entry
+        /// for another card index than -1 is skipped.
         /// </summary>
-        private GameSoundManager.SoundEntry FindEntry(Deck source, Deck target, GameEvent gameEvent) {
+        private GameSoundManager.SoundEntry FindEntry(Deck source, Deck target, GameEvent gameEvent, int moveIndex = -1) {
             foreach (var soundEntry in this.SoundEntries)
             {
                 // A move whose source and target are the same deck is skipped unless the entry
@@ -347,6 +353,9 @@ namespace CardGameSystem {
                     continue;
                 }
                 if (soundEntry.Event != gameEvent) {
+                    continue;
+                }
+                if ((moveIndex != -1) && (soundEntry.CardIndex != -1) && (soundEntry.CardIndex != moveIndex)) {
                     continue;
                 }
                 return soundEntry;
