@@ -342,6 +342,7 @@ namespace CardGameSystem
 				task.TouchFollow = true;
 				
 				// Keyed by pointer id so simultaneous touches each track their own drag task.
+				DelTask(eventData.pointerId);
 				AddTask(eventData.pointerId, task);
 				TaskManager.Instance.AddTask(task);
 			}

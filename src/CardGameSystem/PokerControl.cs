@@ -196,8 +196,9 @@ namespace CardGameSystem
                 task.TouchPosition = GameManager.InputToWorldPosition(eventData.position);
                 task.TouchOffset = card.WorldPosition - task.TouchPosition;
                 task.TouchFollow = true;
-                // Keyed by pointer id so each finger can own one drag task. AddTask throws if that
-                // pointer already has an entry.
+                // Keyed by pointer id so each finger can own one drag task; an earlier entry for
+                // that pointer is replaced.
+                DelTask(eventData.pointerId);
                 AddTask(eventData.pointerId, task);
                 TaskManager.Instance.AddTask(task);
             }

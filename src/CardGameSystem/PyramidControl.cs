@@ -334,8 +334,8 @@ namespace CardGameSystem
                 task.TouchOffset = card.WorldPosition - task.TouchPosition;
                 task.TouchFollow = true;
 
-                // Tasks are keyed by pointer id; Dictionary.Add throws if a second drag starts
-                // with an id that is still present.
+                // Tasks are keyed by pointer id; an earlier drag's entry for that id is replaced.
+                DelTask(eventData.pointerId);
                 AddTask(eventData.pointerId, task);
 
                 TaskManager.Instance.AddTask(task);
