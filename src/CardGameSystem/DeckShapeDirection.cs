@@ -168,7 +168,7 @@ namespace CardGameSystem
                     // those cards are later stacked on the deck origin.
                     while ( Dmin > Distance )
                     {
-                        Card visiblecard = deck[VisibleIndex++];
+                        Card visiblecard = deck[++VisibleIndex];
                         if ( visiblecard.UseOpenedSpace )
                         {
                             ODmin -= MinSpaceOpened;
