@@ -81,10 +81,11 @@ namespace CardGameSystem {
                             }
 
                             GameControl.MoveCard(fromDeck, targetDeck, topCard, direction);
-                            // LockDecks runs again on every move, but UnlockDecks releases each
-                            // deck only once. Repeated moves before IsDone therefore leave extra
-                            // lock counts.
-                            LockDecks();
+                            // LockDecks runs only on the first move, so UnlockDecks releases each
+                            // deck exactly once when IsDone reports completion.
+                            if (!processing) {
+                                LockDecks();
+                            }
                             return;
                         }
                     }
