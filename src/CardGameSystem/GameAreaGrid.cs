@@ -29,6 +29,7 @@ namespace CardGameSystem
         IPointerClickHandler,
         IDropHandler,
         IBeginDragHandler, 
+        IDragHandler,
         IEndDragHandler
     {
 
