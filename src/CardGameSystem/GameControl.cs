@@ -26,7 +26,8 @@ namespace CardGameSystem
 
 		public static float TouchScaleDistance => Current != null ? Current.TouchScaleDistance : 20.0f;
 
-		public static float TouchScaleTime => Current != null ? Current.TouchScaleDistance : 0.2f;
+		// No control has a scale time of its own, so the default always applies.
+		public static float TouchScaleTime => 0.2f;
 
 		public static float TouchFollowMaxDistance => Current != null ? Current.TouchFollowMaxDistance : 100.0f;
 
