@@ -813,11 +813,12 @@ namespace Game.Tests
             AudioSource sound = null;
             Klondike(more: () =>
             {
-                Add<GameEffectManager>(Child("Effects")).EffectEntries.Add(new GameEffectManager.EffectEntry
+                // The first entry is for the second card of a run; a single card skips it and takes the next.
+                Add<GameEffectManager>(Child("Effects")).EffectEntries.AddRange(new[] { 1, -1 }.Select(index => new GameEffectManager.EffectEntry
                 {
                     Event = GameEffectManager.GameEvent.CardMoveEnded, Position = EffectPosition.TargetDeck, GameState = GameState.Play,
-                    CardIndex = -1, Matches = new[] { toAces }, Effects = new[] { Resources.Load<GameEffect>(Data + "MoveEffect") }
-                });
+                    CardIndex = index, Matches = new[] { toAces }, Effects = new[] { Resources.Load<GameEffect>(Data + "MoveEffect") }
+                }));
                 Add<GameMessageManager>(Child("Messages")).MessageEntries.Add(new GameMessageManager.MessageEntry
                 {
                     Event = GameMessageManager.GameEvent.CardMoveFailed, GameState = GameState.Play, CardIndex = -1,

@@ -135,7 +135,7 @@ namespace CardGameSystem
 
         private void GameManager_OnCardMoveEnded(Card card, int moveIndex, Deck source, Deck target, bool IsUndo)
         {
-            var entry = FindEntry(source, target, GameEvent.CardMoveEnded);
+            var entry = FindEntry(source, target, GameEvent.CardMoveEnded, moveIndex);
             if (entry != null)
             {
                 // Minus one means any card in the move. Otherwise only the card at that position
@@ -149,7 +149,7 @@ namespace CardGameSystem
 
         private void GameManager_OnCardMoveBegan(Card card, int moveIndex, Deck source, Deck target, bool IsUndo)
         {
-            var entry = FindEntry(source, target, GameEvent.CardMoveBegan);
+            var entry = FindEntry(source, target, GameEvent.CardMoveBegan, moveIndex);
             if (entry != null)
             {
                 if (entry.CardIndex == -1 || entry.CardIndex == moveIndex)
@@ -275,9 +275,9 @@ namespace CardGameSystem
         /// Only the first entry that passes every check is returned, so the list order decides
         /// which effect plays when several entries fit the same event. An entry that is turned away
         /// by its game state, its group match or its event never lets a later entry stand in for
-        /// it.
+        /// it. A move passes its index, and an entry for another card index than -1 is skipped.
         /// </summary>
-        private EffectEntry FindEntry(Deck source, Deck target, GameEvent gameEvent)
+        private EffectEntry FindEntry(Deck source, Deck target, GameEvent gameEvent, int moveIndex = -1)
         {
             foreach (EffectEntry entry in EffectEntries)
             {
@@ -293,6 +293,8 @@ namespace CardGameSystem
                 if (!CheckMatches(source, target, entry.Matches))
                     continue;
                 if (entry.Event != gameEvent)
+                    continue;
+                if (moveIndex != -1 && entry.CardIndex != -1 && entry.CardIndex != moveIndex)
                     continue;
                 return entry;
             }
