@@ -1274,7 +1274,7 @@ namespace CardGameSystem
 					{
 						GameStateManager.Instance.SaveChallengeGame ();
 					}
-					else
+					else if (!AutoPlay)
 					{
 						GameStateManager.Instance.SaveGame ();
 					}
