@@ -133,7 +133,7 @@ namespace CardGameSystem
                         ZalveTia.NotifyPanel.Position, 3f);
                     break;
                 case MessageType.Dialog:
-                    ChooseMessageBox.Show("Invalid Move", "Foundation piles are filled automatically.", new string[] { "OK" });
+                    ChooseMessageBox.Show("Invalid Move", entry.Message, new string[] { "OK" });
                     break;
 
             }
@@ -178,7 +178,7 @@ namespace CardGameSystem
         private void GameManager_OnCardMoveEnded(Card card, int moveIndex, Deck source, Deck target, bool IsUndo)
         {
             // Find message entry
-            MessageEntry entry = FindEntry(source, target, GameEvent.CardMoveEnded);
+            MessageEntry entry = FindEntry(source, target, GameEvent.CardMoveEnded, moveIndex);
             if (entry != null)
             {
                 if (entry.Message != null)
@@ -196,7 +196,7 @@ namespace CardGameSystem
         private void GameManager_OnCardMoveBegan(Card card, int moveIndex, Deck source, Deck target, bool IsUndo)
         {
             // Find message entry
-            MessageEntry entry = FindEntry(source, target, GameEvent.CardMoveBegan);
+            MessageEntry entry = FindEntry(source, target, GameEvent.CardMoveBegan, moveIndex);
             if (entry != null)
             {
                 if (entry.Message != null)
@@ -445,9 +445,10 @@ namespace CardGameSystem
 
         /// <summary>
         /// Returns the first entry passing the same-deck, game state, group and event checks, or
-        /// null. The event check comes last, so group checks also run for entries of other events.
+        /// null. The event check comes after the group checks, so those also run for entries of other
+        /// events. A move passes its index, and an entry for another card index than -1 is skipped.
         /// </summary>
-        private MessageEntry FindEntry(Deck source, Deck target, GameEvent gameEvent)
+        private MessageEntry FindEntry(Deck source, Deck target, GameEvent gameEvent, int moveIndex = -1)
         {
             foreach (MessageEntry entry in MessageEntries)
             {
@@ -466,6 +467,10 @@ namespace CardGameSystem
                     continue;
                 }
                 if (entry.Event != gameEvent)
+                {
+                    continue;
+                }
+                if (moveIndex != -1 && entry.CardIndex != -1 && entry.CardIndex != moveIndex)
                 {
                     continue;
                 }
