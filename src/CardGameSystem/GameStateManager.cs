@@ -266,9 +266,9 @@ namespace CardGameSystem
               });
               continue;
             }
+            continue;
           }
-          // Slot files for unknown modes are deleted, and so are files of other modes when a
-          // modeId filter is given.
+          // Slot files for unknown modes are deleted; files of other known modes are skipped.
           FileManager.DeleteFile(file);
         }
 
