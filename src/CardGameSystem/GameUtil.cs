@@ -12,8 +12,8 @@ namespace CardGameSystem {
 		public static int DateTimeToSeed(DateTime dateTime)
 		{
 			// Formats the date as eight digits and parses them, so 2024-03-05 becomes the int
-			// 20240305; digits are taken from the current culture's calendar.
-			var t = dateTime.ToString("yyyyMMdd");
+			// 20240305; digits are taken from the invariant culture's Gregorian calendar.
+			var t = dateTime.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
 			var seed = int.Parse( t );
 			return seed;
 		}
