@@ -28,8 +28,8 @@ namespace CardGameSystem
                     ++value;
                 }
             }
-            // Fraction ended, e.g. 2 of 4 gives 0.5; an empty array divides 0 by 0 and yields NaN.
-            return value / Tasks.Length;
+            // Fraction ended, e.g. 2 of 4 gives 0.5; an empty array counts as all ended and gives 1.
+            return Tasks.Length == 0 ? 1f : value / Tasks.Length;
         }
 
         public override void Update(float delta)
