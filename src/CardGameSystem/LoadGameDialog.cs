@@ -102,13 +102,13 @@ namespace CardGameSystem
 					if (CardGameSetup.Setup != null)
 					{
 						// The save belongs to another mode, so it is not loaded here. Confirming
-						// reloads the scene of the setup's current mode.
+						// loads the scene of the save's mode.
 						if (CardGameSetup.Setup.GameModeId != info.GameId)
 						{
 							ChooseBox.Show(new string[] { I2.Loc.ScriptLocalization.CHANGE_GAME, I2.Loc.ScriptLocalization.CANCEL }, index => {
 								if (index == 0)
 								{
-									GameMode mode = GameSystem.GetModeWithId(CardGameSetup.Setup.GameModeId);
+									GameMode mode = GameSystem.GetModeWithId(info.GameId);
 									
 									if (mode != null && mode.HasKey("Scene"))
 									{
