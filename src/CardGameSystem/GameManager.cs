@@ -626,10 +626,11 @@ namespace CardGameSystem
 
 		public HintMark CreateHintMark (Transform parent)
 		{
-			HintMark hm = Instantiate (hintMark);
+			HintMark hm = Instantiate (hintMark, parent);
 
-			// Placed at the world origin. The parent argument is not used.
-			hm.transform.SetPositionAndRotation (Vector3.zero, Quaternion.identity);
+			// Placed at the parent's origin.
+			hm.transform.localPosition = Vector3.zero;
+			hm.transform.localRotation = Quaternion.identity;
 
 			hm.Setup (1f);
 

@@ -195,8 +195,9 @@ namespace CardGameSystem
 
 		public HintMark CreateHintMark(Transform parent)
 		{
-			HintMark o = Instantiate(hintMark);
-			o.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
+			HintMark o = Instantiate(hintMark, parent);
+			o.transform.localPosition = Vector3.zero;
+			o.transform.localRotation = Quaternion.identity;
 			o.Setup(1.0f);
 			return o;
 		}
