@@ -182,6 +182,7 @@ namespace CardGameSystem
                         {
                             if (IsSolved())
                             {
+                                state = State.Finished;
                                 PyramidManager.Instance.StopGame();
                                 // Score falls by 100 per elapsed second from 10000 and is clamped
                                 // to 0..10000, e.g. 37.5 s gives 6250 and anything past 100 s

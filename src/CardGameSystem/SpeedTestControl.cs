@@ -178,6 +178,7 @@ namespace CardGameSystem
                         // The run is complete when all 40 cards are in CollectionDeck.
                         if (CollectionDeck.Count == 40)
                         {
+                            state = State.Finished;
                             SpeedTestManager.Instance.StopGame();
                             // The score drops 100 points a second from 10000 and is clamped to 0
                             // to 10000; for example 42.5 seconds gives 10000 - 4250 = 5750.
