@@ -484,7 +484,8 @@ namespace CardGameSystem
 
         public void HomeButton()
         {
-            FigureAnimator.Instance.Stop();
+            if (FigureAnimator.Instance != null)
+                FigureAnimator.Instance.Stop();
             if (GameState != GameState.SaveGame)
             {
                 if ((GameState == GameState.Play) || (GameState == GameState.Paused))
