@@ -225,7 +225,7 @@ namespace CardGameSystem
 
         void AddTask(int key, CardTaskTouch task)
         {
-            moveTasks.Add(key, task);
+            moveTasks[key] = task;
         }
 
         CardTaskTouch GetTask(int key)
