@@ -11,7 +11,7 @@ namespace CardGameSystem
     /// Scene-wide table component: chooses a layout by screen aspect, positions and scales named
     /// decks on a grid, and fans pointer events out to static input handlers.
     /// </summary>
-    public class Tableau : MonoBehaviour, IPointerClickHandler, IDropHandler, IBeginDragHandler, IEndDragHandler
+    public class Tableau : MonoBehaviour, IPointerClickHandler, IDropHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [Header("Tableau Layouts")]
         public TableauLayout[] layouts;
