@@ -68,7 +68,7 @@ namespace CardGameSystem
         {
             get { return markText.text; }
             // Stores the value in Mark too, so a later Start shows it.
-            set { Mark = value; markText.text = value; }
+            set { Mark = value; if (markText != null) markText.text = value; }
         }
     }
 }
