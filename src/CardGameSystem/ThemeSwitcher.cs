@@ -59,7 +59,6 @@ namespace CardGameSystem
 		/// </summary>
 		public void SwitchTexture(int index)
 		{
-			SetTexture();
 			TextureNext = ThemeManager.Instance.GetGameTheme(themeAssets.ItemName).texture;
 			BeginFade();
 		}
