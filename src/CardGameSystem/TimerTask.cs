@@ -50,11 +50,12 @@ namespace CardGameSystem
 
             if (State == TaskState.Running)
             {
+                bool timerStarting = TaskTimer == 0f;
                 TaskTimer += delta;
                 if (TimerEnabled)
                 {
-                    // True only when the first running delta is exactly zero.
-                    if (TaskTimer == 0f)
+                    // True on the first timed update, before any time has accumulated.
+                    if (timerStarting)
                     {
                         TimerBegan();
                     }
