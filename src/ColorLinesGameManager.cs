@@ -575,7 +575,7 @@ public class ColorLinesGameManager : MonoBehaviour
         if (Mode == GameMode.Play)
         {
             GameStateManager.Instance.GameTime = GameStateManager.Instance.GameTime.Add(
-                TimeSpan.FromSeconds(Time.deltaTime));
+                TimeSpan.FromTicks((long)(Time.deltaTime * TimeSpan.TicksPerSecond)));
         }
         if (Mode == GameMode.Solved)
         {

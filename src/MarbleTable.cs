@@ -178,7 +178,7 @@ public class MarbleTable : MonoBehaviour
     void Update()
     {
         if (isGameStart)
-            CardGameSystem.GameStateManager.Instance.GameTime += System.TimeSpan.FromSeconds(Time.deltaTime);
+            CardGameSystem.GameStateManager.Instance.GameTime += System.TimeSpan.FromTicks((long)(Time.deltaTime * System.TimeSpan.TicksPerSecond));
         moveCounterText.text = moveCounter.ToString("0000");
     }
     private string TimeToString(System.TimeSpan time)

@@ -81,7 +81,7 @@ public class SudokuTimeScore : MonoBehaviour {
         SudokuGameMode mode = SudokuGameState.Mode;
 
         if (mode == SudokuGameMode.Play) {
-            GameStateManager.Instance.GameTime += System.TimeSpan.FromSeconds(Time.deltaTime);
+            GameStateManager.Instance.GameTime += System.TimeSpan.FromTicks((long)(Time.deltaTime * System.TimeSpan.TicksPerSecond));
             Timer.TotalSeconds += Time.deltaTime;
             // Adding 15 instead of resetting keeps any overshoot, so long frames don't stretch the
             // interval. The reward drops by 1 each time and never goes below 1, so it reaches its

@@ -476,7 +476,7 @@ public class WordSnackGameManager : MonoBehaviour
 
 	void Update()
 	{
-		GameStateManager.Instance.GameTime += System.TimeSpan.FromSeconds(Time.deltaTime);
+		GameStateManager.Instance.GameTime += System.TimeSpan.FromTicks((long)(Time.deltaTime * System.TimeSpan.TicksPerSecond));
 
 		ticks++;
 

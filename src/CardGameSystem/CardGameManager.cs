@@ -179,7 +179,7 @@ namespace CardGameSystem
                     }
                     // Game time counts only during Play, using unscaled delta so that animation
                     // speed does not affect it.
-                    GameStateManager.Instance.GameTime += TimeSpan.FromSeconds(Time.deltaTime);
+                    GameStateManager.Instance.GameTime += TimeSpan.FromTicks((long)(Time.deltaTime * TimeSpan.TicksPerSecond));
                     break;
                 case GameState.Solved:
                     break;

@@ -279,7 +279,7 @@ namespace CardGameSystem
 						CheckGameState();
 					}
                     
-                    GameStateManager.Instance.GameTime += System.TimeSpan.FromSeconds(Time.deltaTime);
+                    GameStateManager.Instance.GameTime += System.TimeSpan.FromTicks((long)(Time.deltaTime * System.TimeSpan.TicksPerSecond));
                     // Loses 100 points per second, clamped to 0..10000, e.g. 30 seconds of play
                     // gives 7000 and anything past 100 seconds gives 0.
                     GameStateManager.Instance.Scores = (int)Mathf.Clamp(10000.0f - (float)GameStateManager.Instance.GameTime.TotalSeconds * 100.0f, 0.0f, 10000.0f);

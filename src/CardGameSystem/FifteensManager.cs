@@ -278,7 +278,7 @@ namespace CardGameSystem
 
                     // Play time uses real deltaTime, not the animation scale, so the speed setting
                     // does not change the measured time.
-                    GameStateManager.Instance.GameTime += TimeSpan.FromSeconds(Time.deltaTime);
+                    GameStateManager.Instance.GameTime += TimeSpan.FromTicks((long)(Time.deltaTime * TimeSpan.TicksPerSecond));
                     break;
               
                 #endregion

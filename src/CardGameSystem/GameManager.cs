@@ -828,7 +828,7 @@ namespace CardGameSystem
 
                         // The game clock runs in Play and AutoSolve only, not while paused or
                         // during the deal.
-                        GameStateManager.Instance.GameTime += TimeSpan.FromSeconds (Time.deltaTime);
+                        GameStateManager.Instance.GameTime += TimeSpan.FromTicks ((long)(Time.deltaTime * TimeSpan.TicksPerSecond));
 
                         break;
                     }
@@ -852,7 +852,7 @@ namespace CardGameSystem
                         }
 
 
-                        GameStateManager.Instance.GameTime += TimeSpan.FromSeconds (Time.deltaTime);
+                        GameStateManager.Instance.GameTime += TimeSpan.FromTicks ((long)(Time.deltaTime * TimeSpan.TicksPerSecond));
 
                         break;
                     }

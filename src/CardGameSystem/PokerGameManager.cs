@@ -269,7 +269,7 @@ namespace CardGameSystem
 					}
 
 					// Play time accumulates only in the Play state.
-					GameStateManager.Instance.GameTime += System.TimeSpan.FromSeconds(Time.deltaTime);
+					GameStateManager.Instance.GameTime += System.TimeSpan.FromTicks((long)(Time.deltaTime * System.TimeSpan.TicksPerSecond));
 					break;
 
 				case GameState.Solved:

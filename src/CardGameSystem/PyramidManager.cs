@@ -824,7 +824,7 @@ namespace CardGameSystem
                         }
                     }
                     // Game time only advances during Play, so pauses and menus are not counted.
-                    GameStateManager.Instance.GameTime += TimeSpan.FromSeconds(Time.deltaTime);
+                    GameStateManager.Instance.GameTime += TimeSpan.FromTicks((long)(Time.deltaTime * TimeSpan.TicksPerSecond));
                     break;
                 case GameState.Solved:
                     GameWinAnimationTimer -= Time.deltaTime;

@@ -285,7 +285,7 @@ namespace CardGameSystem
 
                         // The score shown during play uses the same formula as the final score in
                         // SpeedTestControl.
-                        GameStateManager.Instance.GameTime += System.TimeSpan.FromSeconds(Time.deltaTime);
+                        GameStateManager.Instance.GameTime += System.TimeSpan.FromTicks((long)(Time.deltaTime * System.TimeSpan.TicksPerSecond));
                         GameStateManager.Instance.Scores = (int)Mathf.Clamp(10000.0f - (float)GameStateManager.Instance.GameTime.TotalSeconds * 100.0f, 0.0f, 10000.0f);
                     }
                     break;

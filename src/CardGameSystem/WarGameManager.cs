@@ -80,7 +80,7 @@ namespace CardGameSystem
 
                     if (GameState == GameState.Play)
                     {
-                        GameStateManager.Instance.GameTime += TimeSpan.FromSeconds(Time.deltaTime);
+                        GameStateManager.Instance.GameTime += TimeSpan.FromTicks((long)(Time.deltaTime * TimeSpan.TicksPerSecond));
                     }
                     break;
             }

@@ -508,7 +508,7 @@ namespace Sokoban
 				}
 				// Play time accrues only in Play mode, so pause dialogs and animations do not
 				// count.
-				GameStateManager.Instance.GameTime += System.TimeSpan.FromSeconds (Time.deltaTime);
+				GameStateManager.Instance.GameTime += System.TimeSpan.FromTicks ((long)(Time.deltaTime * System.TimeSpan.TicksPerSecond));
 				break;
 
 			// Runs once: switching to Wait at once stops the increment repeating next frame.

@@ -59,7 +59,7 @@ namespace CardGameSystem.UI
         {
             // Accumulates frame time, so the count follows scaled time and stops when timeScale is
             // 0.
-            timer += System.TimeSpan.FromSeconds(UnityEngine.Time.deltaTime);
+            timer += System.TimeSpan.FromTicks((long)(UnityEngine.Time.deltaTime * System.TimeSpan.TicksPerSecond));
             Time = timer;
         }
     }
