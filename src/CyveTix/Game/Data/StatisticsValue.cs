@@ -184,7 +184,7 @@ namespace CyveTix.Game.Data
 			switch(Data.Sort)
 			{
 				case ValueSort.AlwaysReplace:
-					if (!Equals(value, Default))
+					if (!Equals((double)value, Default))
 					{
 						Lifetime = value;
 						Session = value;
@@ -194,7 +194,7 @@ namespace CyveTix.Game.Data
 					break;
 				
 				case ValueSort.HighToLow:
-					if (!Equals(value, Default))
+					if (!Equals((double)value, Default))
 					{
 						if (value > Best || Lifetime == Default)
 						Best = value;
@@ -208,7 +208,7 @@ namespace CyveTix.Game.Data
 					break;
 				
 				case ValueSort.LowToHigh:
-					if (!Equals(value, Default))
+					if (!Equals((double)value, Default))
 					{
 						if (value < Best || Lifetime == Default)
 						Best = value;
@@ -222,7 +222,7 @@ namespace CyveTix.Game.Data
 					break;
 				
 				case ValueSort.Additive:			
-					if (!Equals(value, Default))
+					if (!Equals((double)value, Default))
 					{
 						Lifetime += value;
 						Session = value;
