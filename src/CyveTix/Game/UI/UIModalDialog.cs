@@ -23,6 +23,8 @@ namespace CyveTix.Game.UI
 		
 		bool m_ready = false;
 		
+		bool m_counted = false;
+		
 		protected int m_selectedButton = -1;
 		
 		[Serializable]
@@ -51,7 +53,11 @@ namespace CyveTix.Game.UI
 		/// </summary>
 		protected virtual void DestroyDialog()
 		{
-			--Counter;
+			if (m_counted)
+			{
+				m_counted = false;
+				--Counter;
+			}
 			Destroy(gameObject);
 		}
 		
@@ -92,6 +98,7 @@ namespace CyveTix.Game.UI
 		protected void Show()
 		{
 			++Counter;
+			m_counted = true;
 			Initialize();
 			ShowDialog();
 			PlayOpenSound();
