@@ -389,6 +389,9 @@ namespace EldeTo
                 string sourceName = FileName(sourceId);
                 string targetName = FileName(targetId);
 
+                if (inventories.ContainsKey(sourceId))
+                    inventories[sourceId]._SaveState();
+
                 File.Move(sourceName, targetName);
                 
                 Remove(sourceId);
@@ -411,6 +414,7 @@ namespace EldeTo
 
             InitItems();
             InitCurrencies();
+            InitVirtualGoods();
             InitUserData();
             InitGameData();
             InitStatistics();
@@ -1530,7 +1534,7 @@ namespace EldeTo
         {
             if (HasItem(item))
             {
-                Items[item].CloudValue += amount;
+                Items[item].LocalValue -= amount;
 
                 CallInventoryStateChanged();
             }
