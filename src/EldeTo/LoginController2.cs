@@ -25,6 +25,7 @@ namespace EldeTo
         bool waitLogin = false;
         bool loginAccepted = false;
         int mLoginProcessing = 0;
+        Action<bool> mLoginCallback;
 
         //------------------------------------------------------------------
         #region Selected Gamer Service
@@ -147,6 +148,7 @@ namespace EldeTo
 
         void StartLoginProcess(Action<bool> loginCallback)
         {
+            mLoginCallback = loginCallback;
             // IF (login settings Remember last user) - check last login
             if (UserProfile.RememberLast && UserProfile.HasLastUser)
             {
@@ -176,6 +178,13 @@ namespace EldeTo
                 // NOT Remember last user - Launch login scene
                 OpenLoginPanel(loginCallback);
             }
+        }
+
+        void NotifyLogin(bool success)
+        {
+            var callback = mLoginCallback;
+            mLoginCallback = null;
+            if (callback != null) callback(success);
         }
 
         public void OpenOptions()
@@ -431,6 +440,7 @@ namespace EldeTo
                 Inventory.Paused = false;
 
                 LoginCloudService(profile);
+                NotifyLogin(true);
             }
         }
 
@@ -453,6 +463,7 @@ namespace EldeTo
                 Inventory.Paused = false;
 
                 LoginCloudService(profile);
+                NotifyLogin(true);
             }
         }
 
@@ -482,6 +493,7 @@ namespace EldeTo
                 {
                     Debug.Log("LoginController.LoginLocalServiceWithoutCloud() - failed for reason: " + error.ErrorMessage);
                     mLoginProcessing--;
+                    NotifyLogin(false);
                 }
             );
         }
