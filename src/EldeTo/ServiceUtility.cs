@@ -84,7 +84,9 @@ namespace EldeTo
 				url = "amzn://apps/android?s="+devId;
                 break;
 			}
-			Application.OpenURL(url);
+			if (!string.IsNullOrEmpty(url)) {
+				Application.OpenURL(url);
+			}
 		}
 
 		public static void OpenStore(DravodoreStore store, string appId)
