@@ -189,9 +189,9 @@ namespace EldeTo.Services
         private DateTime promotionUpdated = DateTime.MinValue;
         void IPromotionService.LoadPromotions(DravodoreStore store, Action<PromotionResult> resultCallback, Action<ServiceError> errorCallback)
         {
-            // A new fetch starts when the last update was under 60 seconds ago or nothing is
+            // A new fetch starts when the last update was at least 60 seconds ago or nothing is
             // cached. Otherwise the cached list is returned without a request.
-            if ((DateTime.Now - promotionUpdated).TotalSeconds < 60 || promotionItems.Count == 0)
+            if ((DateTime.Now - promotionUpdated).TotalSeconds >= 60 || promotionItems.Count == 0)
             {
                 GetPromotionData(store, resultCallback, errorCallback);
             }
@@ -254,6 +254,7 @@ namespace EldeTo.Services
                         // parse leaves the previous promotions in place.
                         PromotionData data = JsonUtility.FromJson<PromotionData>(textFromWeb);
                         promotionItems.Clear();
+                        promotionUpdated = DateTime.Now;
                         foreach (PromotionItem item in data.promos)
                         {
                             // Only items for the requested store are kept, so the cache holds one
