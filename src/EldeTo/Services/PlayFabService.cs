@@ -938,10 +938,13 @@ namespace EldeTo.Services
 			{
 				currentProfile.CloudId = userProfile.UserId;
 				currentProfile.Save();
-				resultCallback(new LoginResult
+				if (resultCallback != null)
 				{
-					Profile = currentProfile,
-				});
+					resultCallback(new LoginResult
+					{
+						Profile = currentProfile,
+					});
+				}
 			}
 			else
 			{
