@@ -459,6 +459,7 @@ namespace EldeTo.Services
         public void Logout()
         {
             ((PlayGamesPlatform)UnityEngine.Social.Active).SignOut();
+            currentProfile = null;
         }
 
         public void Invite(Dictionary<string, string> data, System.Action resultCallback, System.Action<ServiceError> errorCallback)
@@ -573,6 +574,8 @@ namespace EldeTo.Services
                                         callback(success);
                                 });
                             }
+                            else if (callback != null)
+                                callback(false);
                             return;
                         }
                     }
@@ -627,6 +630,8 @@ namespace EldeTo.Services
                                             callback(success);
                                     });
                                 }
+                                else if (callback != null)
+                                    callback(false);
                                 return;
                             }
                         }
@@ -813,8 +818,12 @@ namespace EldeTo.Services
                     // cancel the authentication operation and reset for further operations
                     if ( mLoginTime > AuthenticationTimedOut)
                     {
+                        var resultCallback = mResultCallback;
+                        var errorCallback = mErrorCallback;
+                        mAuthenticating = false;
                         mResultCallback = null;
                         mErrorCallback = null;
+                        LoginLastUser(resultCallback, errorCallback);
                     }
                 }
             }
