@@ -15,9 +15,6 @@ public class MoneyManager
     private MoneyManager()
     {
         Debug.Log("MoneyManager()");
-
-        // Test for unity crash
-        PlayerPrefs.SetString("Ain1Money", "120");
             
         CloudKeyStore.Initialize("com.syderix.SolitairePackFree");
         CloudKeyStore.ValueUpdated += CloudKeyStore_ValueUpdated;
