@@ -2,8 +2,8 @@ using CardGameSystem;
 using UnityEngine;
 
 /// <summary>
-/// Lets a card move into slot 0 no matter what, and into any other slot only once per deal, and
-/// only if it has the start rank.
+/// Takes no card at deal index 0, so the first card dealt stays on the tableau; at any other index
+/// it takes one card per deal, and only if it has the start rank.
 /// </summary>
 public class PenguinDeckDealRules : MonoBehaviour, IDeckDealRules
 {

@@ -995,8 +995,8 @@ namespace CardGameSystem
 		}
 
 		/// <summary>
-		/// Starts from the pile's local position, but compares card world positions against it, so
-		/// p is tested against both spaces.
+		/// Starts from the pile's local position. Card WorldPosition values are playground points too,
+		/// since the deck shape lays cards out from the deck's LocalPosition, and so is p.
 		/// </summary>
 		public Vector2 ClosestPoint(Vector2 p)
 		{
