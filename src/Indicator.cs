@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class Indicator : MonoBehaviour {
     public float RotateSpeed;
 
-    State job;
+    State state;
 
     float move;
 
@@ -17,15 +17,15 @@ public class Indicator : MonoBehaviour {
     float timer;
     Vector3 scale;
     RectTransform rt;
-    CanvasRenderer tm;
+    CanvasRenderer canvasRenderer;
     Color cr;
 
     private void Awake() {
         scale = Vector3.zero;
         rt = GetComponent<RectTransform>();
         rt.localScale = scale;
-        tm = GetComponent<CanvasRenderer>();
-        cr = tm.GetColor();
+        canvasRenderer = GetComponent<CanvasRenderer>();
+        cr = canvasRenderer.GetColor();
     }
 
     /// <summary>
@@ -34,14 +34,14 @@ public class Indicator : MonoBehaviour {
     /// <param name="size"></param>
     public void Show(float size) {
         // Ignored while showing or shown. Calling it during a hide restarts the grow from zero.
-        if (job == State.Hidden || job == State.GoHidden) {
-            job = State.GoVisible;
+        if (state == State.Hidden || state == State.GoHidden) {
+            state = State.GoVisible;
             indicatorSize = size;
             gameObject.SetActive(true);
             move = 1f;
             scale = Vector3.zero;
             rt.localScale = scale;
-            cr = tm.GetColor();
+            cr = canvasRenderer.GetColor();
         }
     }
 
@@ -50,17 +50,17 @@ public class Indicator : MonoBehaviour {
     /// </summary>
     /// <param name="speed"></param>
     public void Hide(float speed) {
-        if (job == State.GoVisible || job == State.Visible) {
+        if (state == State.GoVisible || state == State.Visible) {
             hideSpeed = speed;
             // Hide lasts 0.45 / hideSpeed seconds. Alpha follows the timer, so it drops to 0.45 at
             // once and fades from there.
             timer = 0.45f;
-            job = State.GoHidden;
+            state = State.GoHidden;
         }
     }
 
     private void Update() {
-        switch (job) {
+        switch (state) {
             case State.GoVisible:
                 // Move shrinks 25% per frame and goes below 0.001 after 25 frames. Scale and alpha
                 // then snap to full.
@@ -69,9 +69,9 @@ public class Indicator : MonoBehaviour {
                 rt.localScale = scale * indicatorSize;
                 rt.Rotate(0f, 0f, RotateSpeed * Time.deltaTime);
                 cr.a = 1f - move;
-                tm.SetColor(cr);
+                canvasRenderer.SetColor(cr);
                 if (move < 0.001f) {
-                    job = State.Visible;
+                    state = State.Visible;
                     move = 0f;
                     scale.x = scale.y = 1f;
                     rt.localScale = scale * indicatorSize;
@@ -89,16 +89,16 @@ public class Indicator : MonoBehaviour {
                 rt.localScale = scale * indicatorSize;
                 rt.Rotate(0f, 0f, RotateSpeed * Time.deltaTime * scale.x);
                 if (timer < 0) {
-                    job = State.Hidden;
+                    state = State.Hidden;
                     cr.a = 0f;
-                    tm.SetColor(cr);
+                    canvasRenderer.SetColor(cr);
                     // Once deactivated, Update stops until Show activates the object again.
                     gameObject.SetActive(false);
                 }
                 else {
                     if (timer < 1f) {
                         cr.a = timer;
-                        tm.SetColor(cr);
+                        canvasRenderer.SetColor(cr);
                     }
                 }
                 break;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class ShieldScale : MonoBehaviour
 {
 	private static float angle = 0;
-	private static float dole;
+	private static float amplitude;
 	public float size;
 	public RectTransform rect;
     private Vector3 scale;
@@ -20,7 +20,7 @@ public class ShieldScale : MonoBehaviour
 	public static void SetAnimation(float v)
 	{
 		angle = v * 2f;
-		dole = 1.1f;
+		amplitude = 1.1f;
 	}
 
 	void Update()
@@ -30,8 +30,8 @@ public class ShieldScale : MonoBehaviour
 			// The angle falls 360 per second, so SetAnimation(360) pulses for two seconds. The
 			// per-frame decay makes the amplitude depend on frame rate.
 			angle -= Time.deltaTime * 360f;
-			dole *= 0.975f;
-            var s = Mathf.Abs(Mathf.Sin(angle * Mathf.Deg2Rad)) * size * dole;
+			amplitude *= 0.975f;
+            var s = Mathf.Abs(Mathf.Sin(angle * Mathf.Deg2Rad)) * size * amplitude;
             var v3 = this.scale;
             v3.x += s;
             v3.y += s;

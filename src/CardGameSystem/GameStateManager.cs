@@ -825,14 +825,14 @@ namespace CardGameSystem
 
       Deck[] decks = DeckManager.GetDecks();
 
-      List<JSON> jhand = new List<JSON>();
+      List<JSON> jdecks = new List<JSON>();
 
       for (int i = 0; i < decks.Length; i++)
       {
-        jhand.Add(decks[i].ToJson());
+        jdecks.Add(decks[i].ToJson());
       }
 
-      json["Decks"] = jhand;
+      json["Decks"] = jdecks;
 
       json["MoveCount"] = MoveCount;
       json["UndoCount"] = UndoCount;

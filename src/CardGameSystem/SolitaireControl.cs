@@ -284,7 +284,7 @@ namespace CardGameSystem
             // Each source card gets a move and a turn task with the same timing, staggered by i *
             // DeckTurnWaitTime. For example, 10 cards at 0.01 s start over 0.09 s.
             WaitTask();
-            CardTaskMove tmask = null;
+            CardTaskMove moveTask = null;
 
             for (int i = 0; i < sourceDeck.Count; i++)
             {
@@ -293,14 +293,14 @@ namespace CardGameSystem
                 // finishes.
                 card.ShadowDraw = false;
                 
-                tmask = new CardTaskMove(i * DeckTurnWaitTime, DeckTurnTaskTime, (Task t) => card.ShadowDraw = true);
-                tmask.CallEvents = false;
-                tmask.MoveCurve = DeckMoveCurve;
-                tmask.ScaleCurve = DeckScaleCurve;
-                tmask.Setup(card, sourceDeck, targetDeck);
-                TaskManager.Instance.AddTask(tmask);
+                moveTask = new CardTaskMove(i * DeckTurnWaitTime, DeckTurnTaskTime, (Task t) => card.ShadowDraw = true);
+                moveTask.CallEvents = false;
+                moveTask.MoveCurve = DeckMoveCurve;
+                moveTask.ScaleCurve = DeckScaleCurve;
+                moveTask.Setup(card, sourceDeck, targetDeck);
+                TaskManager.Instance.AddTask(moveTask);
 
-                CardTaskTurn ttask = new CardTaskTurn(tmask.WaitTime, tmask.TaskTime);
+                CardTaskTurn ttask = new CardTaskTurn(moveTask.WaitTime, moveTask.TaskTime);
                 ttask.CallEvents = false;
                 ttask.TargetDeck = targetDeck;
                 ttask.ScaleCurve = DeckScaleCurve;
@@ -311,7 +311,7 @@ namespace CardGameSystem
 
             // The end event waits only on the last move task created. That task starts last, so it
             // finishes last. With an empty source, the array holds null.
-            TaskManager.Instance.AddTask(new GroupTask(new Task[] { tmask }, (Task t) => CardGameSetup.CallDeckTurnEnded(sourceDeck, targetDeck, null, IsUndo)));
+            TaskManager.Instance.AddTask(new GroupTask(new Task[] { moveTask }, (Task t) => CardGameSetup.CallDeckTurnEnded(sourceDeck, targetDeck, null, IsUndo)));
         }
 
         public void CardThrowEffect(Card card, float waitTime, float taskTime)

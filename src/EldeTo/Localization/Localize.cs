@@ -40,7 +40,7 @@ namespace EldeTo.Localization
 		private LocalizationSettings settings;
 		private LanguageData root;
 		private LanguageData curr;
-		private LanguageData opti;
+		private LanguageData otherLanguage;
 
 		private static Localize Instance 
 		{
@@ -77,7 +77,7 @@ namespace EldeTo.Localization
 
 			// Second-option data is only replaced here, so falling back to root above leaves the
 			// previous second option in place.
-			opti = LanguageData.Load (curr.UseOtherLanguage);
+			otherLanguage = LanguageData.Load (curr.UseOtherLanguage);
 		}
 
 		public static bool UseCollector { get; set; }
@@ -155,9 +155,9 @@ namespace EldeTo.Localization
 					return item.Object;
 			}
 
-			if (opti != null)
+			if (otherLanguage != null)
 			{
-				KeyValueItem item = opti.FindWithKey (key);
+				KeyValueItem item = otherLanguage.FindWithKey (key);
 				if (item != null)
 					return item.Object;
 			}
@@ -185,9 +185,9 @@ namespace EldeTo.Localization
 					return item.Value;
 			}
 
-			if (opti != null)
+			if (otherLanguage != null)
 			{
-				KeyValueItem item = opti.FindWithKey (value);
+				KeyValueItem item = otherLanguage.FindWithKey (value);
 				if (item != null)
 					return item.Value;
 			}
