@@ -813,7 +813,7 @@ namespace Game.Tests
             AudioSource sound = null;
             Klondike(more: () =>
             {
-                // The first entry is for the second card of a run; a single card skips it and takes the next.
+                // The first effect and score entries are for the second card of a run; a single card skips them and takes the next.
                 Add<GameEffectManager>(Child("Effects")).EffectEntries.AddRange(new[] { 1, -1 }.Select(index => new GameEffectManager.EffectEntry
                 {
                     Event = GameEffectManager.GameEvent.CardMoveEnded, Position = EffectPosition.TargetDeck, GameState = GameState.Play,
@@ -831,11 +831,11 @@ namespace Game.Tests
                     Event = GameSoundManager.GameEvent.CardMoveEnded, GameState = GameState.Play, CardIndex = -1,
                     Matches = new[] { toAces }, Sound = clip
                 });
-                Add<GameScoreManager>(Child("Scores"), m => m.SubScoreEverySeconds = 1000).ScoreEntries.Add(new GameScoreManager.ScoreEntry
+                Add<GameScoreManager>(Child("Scores"), m => m.SubScoreEverySeconds = 1000).ScoreEntries.AddRange(new[] { 1, -1 }.Select(index => new GameScoreManager.ScoreEntry
                 {
-                    Event = GameScoreManager.GameEvent.CardMoveEnded, GameState = GameState.Play, CardIndex = -1, Rank = -1,
+                    Event = GameScoreManager.GameEvent.CardMoveEnded, GameState = GameState.Play, CardIndex = index, Rank = -1,
                     Suit = Suit.Any, Matches = new[] { toAces }, Score = 10
-                });
+                }));
             });
             Deal(3);
             Lay("DeckK1: H1+", "DeckK2: S5+", "DeckK3: H9+", "DeckK4: C9+");

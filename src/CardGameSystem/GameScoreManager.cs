@@ -147,7 +147,7 @@ namespace CardGameSystem
         private void GameManager_OnCardMoveEnded(Card card, int moveIndex, Deck source, Deck target, bool IsUndo)
         {
             // Find score entry and add score
-            ScoreEntry entry = FindEntry(source, target, card, GameEvent.CardMoveEnded, IsUndo);
+            ScoreEntry entry = FindEntry(source, target, card, GameEvent.CardMoveEnded, IsUndo, moveIndex);
             if (entry != null)
             {
                 // -1 in CardIndex accepts any move index. Otherwise only that exact index scores.
@@ -164,7 +164,7 @@ namespace CardGameSystem
         private void GameManager_OnCardMoveBegan(Card card, int moveIndex, Deck source, Deck target, bool IsUndo)
         {
             // Find score entry and add score
-            ScoreEntry entry = FindEntry(source, target, card, GameEvent.CardMoveBegan, IsUndo);
+            ScoreEntry entry = FindEntry(source, target, card, GameEvent.CardMoveBegan, IsUndo, moveIndex);
             if (entry != null)
             {
                 if (entry.CardIndex == -1 || entry.CardIndex == moveIndex)
@@ -339,7 +339,7 @@ namespace CardGameSystem
         /// Returns the first entry passing the suit, rank, same-deck, game state, group, event and
         /// undo checks, or null.
         /// </summary>
-        private ScoreEntry FindEntry(Deck source, Deck target, Card card, GameEvent gameEvent, bool IsUndo)
+        private ScoreEntry FindEntry(Deck source, Deck target, Card card, GameEvent gameEvent, bool IsUndo, int moveIndex = -1)
         {
             foreach (ScoreEntry entry in ScoreEntries)
             {
@@ -371,6 +371,10 @@ namespace CardGameSystem
                     continue;
                 }
                 if (IsUndo && !entry.AcceptUndo)
+                {
+                    continue;
+                }
+                if (moveIndex != -1 && entry.CardIndex != -1 && entry.CardIndex != moveIndex)
                 {
                     continue;
                 }
