@@ -427,7 +427,7 @@ namespace Game.Tests
                 Assert.True(RunUntil(() => changed == 1, 3f));
                 Assert.False(AssetBundleManager.Instance.HasTask());
                 Assert.Same(Resources.Load<Sprite>("AssetBundles/cardfront_b/theme2/Heart_1"), themes.GetCardFrontTheme(Suit.Heart, 1));
-                Assert.Same(Resources.Load<Sprite>("AssetBundles/cardfront_s/theme0/Heart_2"), themes.GetCardFrontTheme(Suit.Heart, 2));
+                Assert.Same(Resources.Load<Sprite>("AssetBundles/cardfront_s/theme1/Heart_2"), themes.GetCardFrontTheme(Suit.Heart, 2));
                 Assert.Same(Resources.Load<Sprite>("AssetBundles/cardbacks/theme1/Card_2"), themes.GetCardBackTheme());
             }
             finally

@@ -321,8 +321,8 @@ namespace CardGameSystem.Theme
         {
             AssetBundleManager.Instance.ReplaceBundle("btheme", bundle_backs, "theme" + (CardBackTheme / 4));
             AssetBundleManager.Instance.ReplaceBundle("ftheme_b", "cardfront_b", "theme" + CardThemeFront);
-            // Unlike CreateBundles, the small fronts here always use theme0.
-            AssetBundleManager.Instance.ReplaceBundle("ftheme_s", "cardfront_s", "theme" + 0);
+            // As in CreateBundles, only front theme 2 uses the small-card set theme1.
+            AssetBundleManager.Instance.ReplaceBundle("ftheme_s", "cardfront_s", "theme" + (CardThemeFront == 2 ? 1 : 0));
 
             LoadCardThemes();
         }
