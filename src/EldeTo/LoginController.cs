@@ -119,14 +119,15 @@ namespace EldeTo {
         }
 
         /// <summary>
-        /// Only the first instance claims Instance and starts the background gamer login; later
-        /// calls do nothing.
+        /// Only the first instance claims Instance and starts the background local and gamer
+        /// logins; later calls do nothing.
         /// </summary>
         void ILoginController.Initialize () {
             Debug.Log ( "LoginController.Initialize()" );
             if ( Instance == null ) {
                 Instance = this;
 
+                LoginLocalServiceWithoutCloud ();
                 LoginGamerServiceWithoutCloud ();
 
                 // The stored permission is cleared on each first initialization, so the profile
@@ -741,11 +742,19 @@ namespace EldeTo {
                         Debug.Log ( "LoginCloudServiceWithGamerProfile.LoginWithProfile(Social) - profile: " + result.Profile );
 
                         ConnectInventory ( SocialProfile );
+
+                        if ( callback != null ) {
+                            callback ( true );
+                        }
                     },
                     delegate ( ServiceError error ) {
                         Debug.Log ( "LoginCloudServiceWithGamerProfile.LoginWithProfile(Social) - failed for reason: " + error.ErrorMessage );
 
                         ConnectInventory ( SocialProfile );
+
+                        if ( callback != null ) {
+                            callback ( false );
+                        }
                     }
                 );
             }
@@ -905,11 +914,19 @@ namespace EldeTo {
                         Debug.Log ( "LoginCloudServiceWithGamerProfile.LoginWithProfile(Gamer) - profile: " + result.Profile );
 
                         ConnectInventory ( GamerProfile );
+
+                        if ( callback != null ) {
+                            callback ( true );
+                        }
                     },
                     delegate ( ServiceError error ) {
                         Debug.Log ( "LoginCloudServiceWithGamerProfile.LoginWithProfile(Gamer) - failed for reason: " + error.ErrorMessage );
 
                         ConnectInventory ( GamerProfile );
+
+                        if ( callback != null ) {
+                            callback ( false );
+                        }
                     }
                 );
             }
