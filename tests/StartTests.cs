@@ -273,6 +273,15 @@ namespace Game.Tests
             Choose<ChooseDialog>("Klondike");
             Assert.Equal("CGS_Klondike_Draw1", NextScene());
             Assert.False(GameManager.IsChallengeMode);
+
+            // How to play: a picked game shows its rules, and its demo plays on request.
+            Press(Menu().HowToPlay);
+            Choose<ChooseDialog>("Spider");
+            Assert.Equal("Spider", Object.FindObjectOfType<RulesDialog>().textTitle.text);
+            Choose<RulesDialog>("WATCH DEMO");
+            Assert.Equal("CGS_Spider_Suit1", NextScene());
+            Assert.True(GameManager.AutoPlay);
+            GameManager.AutoPlay = false;
         }
 
         static SelectGamePanel SelectMenu(params string[] games)

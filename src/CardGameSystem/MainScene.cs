@@ -254,12 +254,17 @@ namespace CardGameSystem
 
             if (gameNameList.Count > 0)
             {
-                // This list only shows the games; picking one of them does nothing. Only the MORE
-                // GAMES and RATE buttons act.
+                // Picking a game shows the rules of its first mode; the MORE GAMES and RATE
+                // buttons act as in the play list.
                 ChooseDialog.Show("HOW TO PLAY", gameNameList.ToArray(), new string[] { "CANCEL", "MORE GAMES", "RATE" },
                   delegate (int index)
                   {
                       SoundPlayer.PlaySound("menu");
+
+                      if (index >= 0 && index < gameList.Count)
+                      {
+                          ShowHowToPlay(gameList[index].Modes[0]);
+                      }
 
                       if (index == -2)
                       {
