@@ -303,7 +303,7 @@ namespace CardGameSystem
 
         /// <summary>
         /// Call once per frame. The wait counts down by frame time, and queued commands run until
-        /// one sets a positive wait.
+        /// one sets a positive wait or none is left.
         /// </summary>
         public void PlayGame ()
         {
@@ -315,7 +315,7 @@ namespace CardGameSystem
                     if ( playlist.Count > 0 )
                     {
                         // Process playlist
-                        while ( commandWait <= 0f )
+                        while ( commandWait <= 0f && playlist.Count > 0 )
                         {
                             string command = playlist[0];
                             playlist.RemoveAt ( 0 );
