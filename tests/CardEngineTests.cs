@@ -559,7 +559,7 @@ namespace Game.Tests
                 Assert.NotEqual(0f, Get("C2").LocalRotation);
                 Settle();
                 Assert.Equal(0f, Get("C2").LocalRotation);
-                Assert.Equal(2, GameStateManager.Instance.MoveCount);
+                Assert.Equal(3, GameStateManager.Instance.MoveCount);
             }
             finally
             {
@@ -771,6 +771,7 @@ namespace Game.Tests
             Assert.Equal(GameStateManager.Instance.Seed.ToString(), lines[0]);
             Assert.Equal(new[] { "[S]", "[W]2" }, lines.Skip(3).Take(2));
             Assert.Equal(3, lines.Count(l => l.StartsWith("[C]")));
+            Assert.Equal(3, lines.Count(l => l == "[W]"));
 
             // Replayed as the demo set-up does it, from the recording just made.
             game.SetupNewGame();

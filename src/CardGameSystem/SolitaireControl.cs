@@ -572,8 +572,7 @@ namespace CardGameSystem
                         if (CanTakeCards(sourceDeck, card, picked))
                         {
                             // Decks with an AutoTarget send each picked card straight there, with
-                            // a pause between cards. The move count is only incremented between
-                            // cards, not after the last one.
+                            // a pause between cards. Each card counts as a move.
                             if (sourceDeck.AutoTarget != null)
                             {
                                 GameStateManager.Instance.AddUndo(new UndoUserEntry());
@@ -585,9 +584,9 @@ namespace CardGameSystem
                                         CardTaskBlock blockTask = new CardTaskBlock(0, CardMoveNextWaitTime);
                                         blockTask.AddUndo();
                                         TaskManager.Instance.AddTask(blockTask);
-                                        GameStateManager.Instance.MoveCount += 1;
-                                        AutoPlayControl.Instance.MoveEnd();
                                     }
+                                    GameStateManager.Instance.MoveCount += 1;
+                                    AutoPlayControl.Instance.MoveEnd();
                                 }
                             }
                             else
