@@ -366,7 +366,7 @@ public class GameSettings : MonoBehaviour {
 					int m_theme = FindNotPurchasedCardBacks (out m_item);
 					if (m_theme > -1) {
 						int m_index = UnityEngine.Random.Range (0, 4);
-						Sprite[] m_card = null;
+						Sprite[] m_card = ThemeManager.Instance.GetEconomyBackTheme (m_theme);
 						GiftDialog.Show (I2.Loc.ScriptLocalization.Get ("Today's Gift"), new Sprite[]{ m_card [m_index] }, new string[]{ I2.Loc.ScriptLocalization.OK, I2.Loc.ScriptLocalization.CANCEL }, (response) => {
 							if (response == 0) { // OK
 								EconomyService.AddCurrency ("VC", 1);
