@@ -337,7 +337,8 @@ namespace CardGameSystem
 
         /// <summary>
         /// Returns the first entry passing the suit, rank, same-deck, game state, group, event and
-        /// undo checks, or null.
+        /// undo checks, or null. A move passes its index, and an entry for another card index than
+        /// -1 is skipped.
         /// </summary>
         private ScoreEntry FindEntry(Deck source, Deck target, Card card, GameEvent gameEvent, bool IsUndo, int moveIndex = -1)
         {
